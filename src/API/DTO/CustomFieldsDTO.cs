@@ -1,0 +1,6 @@
+namespace Syberia.Integration.Sigur.API.DTO
+{
+    internal class CustomFieldsDTO
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using Syberia.Integration.Sigur.API.DTO.Base;
+using System;
+using System.Text.Json.Serialization;
+
+namespace Syberia.Integration.Sigur.API.DTO
+{
+    public class DepartamentDTO : DepartamentDTOBase
+    {
+        [JsonPropertyName("Id")]
+        public Nullable<int> Id { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Syberia.Integration.Sigur.API.Endpoints;
+
+internal class EmployeeEndpoints
+{
+	internal const string GroupBase = "/api/v1/employees";
+}

@@ -1,0 +1,13 @@
+using System.Text.Json.Serialization;
+using Syberia.Integration.Sigur.API.Mappers;
+
+namespace Syberia.Integration.Sigur.API.Helpers;
+
+/// <summary>
+/// Обновление времени карты доступа
+/// </summary>
+public class UpdateEmployeeTimePassCard : SigurOperationPassCardBase
+{
+    [JsonPropertyName("employeeId")]
+    public int EmployeeId { get; set; }
+}

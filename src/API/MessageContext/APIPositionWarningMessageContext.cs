@@ -1,0 +1,6 @@
+namespace Syberia.Integration.Sigur.API.MessageContext
+{
+    internal class APIPositionWarningMessageContext
+    {
+    }
+}

@@ -1,0 +1,17 @@
+using Syberia.Integration.Sigur.Application.Services.Interfaces;
+using Syberia.Integration.Sigur.Domain.Models;
+
+namespace Syberia.Integration.Sigur.Application.Services;
+
+public class AccessRuleGrammarService(IPluralizationService pluralization) : IAccessRuleGrammarService
+{
+    private readonly IPluralizationService rz = pluralization;
+
+    public (int Count, string Form) GetCountAndForm(IEnumerable<AccessRule> rules)
+    {
+        var count = rules.Count();
+        var formOfWord = rz.Pluralize(count, "правило доступа", 
+            "правила доступа", "правил доступа");
+        return (count, formOfWord);
+    }
+}

@@ -1,0 +1,10 @@
+using Syberia.Integration.Sigur.API.Models;
+using Syberia.Integration.Sigur.Domain.Models;
+
+namespace Syberia.Integration.Sigur.Application.Services.Interfaces;
+
+public interface IEmployeeGrammarService
+{
+    (int count, string word) GetCountAndForm(IEnumerable<Employee> employees);
+    (int count, string word) GetCountAndForm(IEnumerable<EmployeeDTO> employees);
+}

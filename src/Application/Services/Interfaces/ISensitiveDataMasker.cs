@@ -1,0 +1,7 @@
+namespace Syberia.Integration.Sigur.Application.Services.Interfaces;
+
+public interface ISensitiveDataMasker
+{
+    string MaskFullName(string fullName);
+    string MaskLicensePlate(string licensePlate);
+}

@@ -1,0 +1,10 @@
+namespace Syberia.Integration.Sigur.Domain.Enums;
+
+public enum ContactDetailType
+{
+    SMS,
+    VIBER,
+    TELEGRAM,
+    EMAIL,
+    OTHER
+}

@@ -1,0 +1,12 @@
+namespace Syberia.Integration.Sigur.Domain.Enums;
+
+public enum ContactType
+{
+    Unknown = 0,
+    TELEGRAM = 0,
+    SMS = 1,
+    VIBER = 2,
+    EMAIL = 3,
+    OTHER = 4
+
+}

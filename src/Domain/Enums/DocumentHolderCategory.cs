@@ -1,0 +1,8 @@
+namespace Syberia.Integration.Sigur.Domain.Enums;
+
+public enum DocumentHolderCategory
+{
+    Employee,
+    Vehicle,
+    Visitors
+}
