@@ -28,7 +28,7 @@ namespace Syberia.Integration.Sigur.Application
 
             return new ContactInfo
             {
-                Type = null,
+                Type = _contactTypeMapper.Map(dto.Type.Value),
                 Value = dto.Value,
                 Preferable = dto.Preferable
             };

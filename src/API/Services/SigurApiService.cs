@@ -1,7 +1,5 @@
-using Syberia.Integration.Sigur.API.Header;
 using Syberia.Integration.Sigur.API.Interfaces;
 using Syberia.Integration.Sigur.API.MessageContext;
-using Syberia.Integration.Sigur.API.Models.Position;
 using Syberia.Integration.Sigur.API.Utilities;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;

@@ -15,7 +15,16 @@ public class SigurHttpClient : ISigurHttpClient
     private readonly ILogger _logger;
     private readonly JsonSerializerOptions _jsonOptions;
 
-    private string BaseUrl => _configuration["SigurCreditial:_baseUrl"]?.TrimEnd('/') ??
+    public SigurHttpClient(HttpClient httpClient, ITokenManager tokenManager, IConfiguration configuration, ILogger<SigurHttpClient> logger)
+    {
+        _httpClient = httpClient;
+        _tokenManager = tokenManager;
+        _configuration = configuration;
+        _logger = logger;
+        _jsonOptions = new JsonSerializerOptions(JsonSerializerDefaults.Web);
+    }
+
+    private string BaseUrl => _configuration["SigurCreditial:BaseUrl"]?.TrimEnd('/') ??
                               throw new InvalidOperationException("_baseUrl is not configured");
 
     private async Task<HttpRequestMessage> CreateRequestAsync(HttpMethod method, string endpoint, object? content = null)

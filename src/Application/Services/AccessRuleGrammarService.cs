@@ -7,7 +7,7 @@ public class AccessRuleGrammarService(IPluralizationService pluralization) : IAc
 {
     private readonly IPluralizationService rz = pluralization;
 
-    public (int Count, string Form) GetCountAndForm(IEnumerable<AccessRule> rules)
+    public (int count, string form) GetCountAndForm(IEnumerable<AccessRule> rules)
     {
         var count = rules.Count();
         var formOfWord = rz.Pluralize(count, "правило доступа", 

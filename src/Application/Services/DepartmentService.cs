@@ -158,7 +158,7 @@ namespace Syberia.Integration.Sigur.Application.Services
                 throw new SigurIntegrationException("Некорректный идентификатор подразделения", new ArgumentException(nameof(departmentId)));
             }
 
-            var depResult = GetEntityByIdAsync(
+            var depResult = GetEntityByIdAsync<DepartmentDTO, Department>(
                 departmentId,
                 Api.GetDepartmentById,
                 "Подразделение не найдено в СКУД",
@@ -367,7 +367,7 @@ namespace Syberia.Integration.Sigur.Application.Services
                 var newDep = Mapper.Map<DepartmentDTOBase>(department)
                              ?? throw new InvalidOperationException("Не удалось преобразовать DepartmentBase в DepartmentDTOBase.");
 
-                var creationResult = ExecuteCreateEntityAsync(
+                var creationResult = ExecuteCreateEntityAsync<DepartmentDTO, Department>(
                     () => Api.AddDepartment(newDep),
                     "Подразделение",
                     null,

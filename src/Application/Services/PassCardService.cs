@@ -406,6 +406,52 @@ namespace Syberia.Integration.Sigur.Application.Services
                 _ => Logger.LogInformation("Успешно создан гостевой пропуск для '{MaskedInfo}'", maskedInfo));
         }
 
+        /// <inheritdoc/>
+        public async Task<IEnumerable<AccessPoint>> GetAccessPoints(PassCard passCard)
+        {
+            var holder = ValidateCardHolder(passCard);
+            return await ExecuteWithLoggingAndExceptionHandlingAsync(
+                async () =>
+                {
+                    var rawPoints = holder.Vehicle is not null
+                        ? await Api.GetAccessPointsByVehicleId(holder.SigurId)
+                        : await Api.GetAccessPointsByEmployeeId(holder.SigurId);
+                    return Mapper.Map<IEnumerable<AccessPoint>>(rawPoints) ?? [];
+                },
+                $"получении точек доступа карты пропуска (ID: {passCard.SigurId})",
+                () => Logger.LogInformation("Начало получения точек доступа владельца карты пропуска {PassId}", passCard.SigurId),
+                points => Logger.LogInformation("Для карты пропуска {PassId} получено точек доступа: {Count}", passCard.SigurId, points.Count()));
+        }
+
+        /// <inheritdoc/>
+        public async Task<IEnumerable<AccessRule>> GetAccessRules(PassCard passCard)
+        {
+            var holder = ValidateCardHolder(passCard);
+            return await ExecuteWithLoggingAndExceptionHandlingAsync(
+                async () =>
+                {
+                    var rawRules = holder.Vehicle is not null
+                        ? await Api.GetAccessRulesForVehicleId(holder.SigurId)
+                        : await Api.GetAccessRulesForEmployeeId(holder.SigurId);
+                    return Mapper.Map<IEnumerable<AccessRule>>(rawRules) ?? [];
+                },
+                $"получении правил доступа карты пропуска (ID: {passCard.SigurId})",
+                () => Logger.LogInformation("Начало получения правил доступа владельца карты пропуска {PassId}", passCard.SigurId),
+                rules => Logger.LogInformation("Для карты пропуска {PassId} получено правил доступа: {Count}", passCard.SigurId, rules.Count()));
+        }
+
+        private CardHolder ValidateCardHolder(PassCard passCard)
+        {
+            ValidatePassCardForOperation(passCard);
+            if (passCard.CardHolder is { SigurId: > 0 } holder)
+            {
+                return holder;
+            }
+
+            Logger.LogWarning("У карты пропуска {PassId} нет владельца", passCard.SigurId);
+            throw new SigurIntegrationException("Отсутствует держатель карты", new ArgumentNullException(nameof(passCard.CardHolder)));
+        }
+
         private void ValidateInput(Department guestDepartment, PassCardBase guestPassCard)
         {
             if (guestDepartment.SigurId <= 0)

@@ -15,16 +15,20 @@ internal class SigurIntergrationService : ISigurIntergrationService
     public IAccessRulesService AccessRulesModule { get; }
     public IAccessPointsService AccessPointsModule { get; }
 
-    public SigurIntergrationService(ISigurApiService api,
-        ILogger<SigurIntergrationService>? integrationLogger = null)
+    public IAdmissionDocumentsService AdmissionDocumentsModule { get; }
+
+    public SigurIntergrationService(IEmployeesService employeesModule, IPositionsService positionsModule,
+        IDepartmentService departmentModule, IVehicleService vehicleModule, IPassCardService passCardModule,
+        IAccessRulesService accessRulesModule, IAccessPointsService accessPointsModule,
+        IAdmissionDocumentsService admissionDocumentsModule)
     {
-        var logger = integrationLogger ?? NullLogger<SigurIntergrationService>.Instance;
-        EmployeesModule = new EmployeesService(api, logger);
-		PositionsModule = new PositionsService(api, logger);
-        DepartmentModule = new DepartamentService(api, logger);
-        VehicleModule = new VehicleService(api, logger);
-        PassCardModule = new PassCardService(api, logger);
-        AccessRulesModule = new AccessRulesService(api, logger);
-        AccessPointsModule = new AccessPointsService(api, logger);
+        EmployeesModule = employeesModule;
+		PositionsModule = positionsModule;
+        DepartmentModule = departmentModule;
+        VehicleModule = vehicleModule;
+        PassCardModule = passCardModule;
+        AccessRulesModule = accessRulesModule;
+        AccessPointsModule = accessPointsModule;
+        AdmissionDocumentsModule = admissionDocumentsModule;
     }
 }

@@ -11,6 +11,8 @@ public interface IDepartmentService
 
     Task<Department> AddDepartment(DepartmentBase departament);
 
+    Task<IEnumerable<Department>> CreateDepartments(IEnumerable<DepartmentBase> departments);
+
     Task<Department> GetDepartmentById(int departmentId);
 
     Task<IEnumerable<Department>> GetAllDepartments();

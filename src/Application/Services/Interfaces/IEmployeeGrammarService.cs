@@ -5,6 +5,6 @@ namespace Syberia.Integration.Sigur.Application.Services.Interfaces;
 
 public interface IEmployeeGrammarService
 {
-    (int count, string word) GetCountAndForm(IEnumerable<Employee> employees);
-    (int count, string word) GetCountAndForm(IEnumerable<EmployeeDTO> employees);
+    (int count, string form) GetCountAndForm(IEnumerable<Employee> employees);
+    (int count, string form) GetCountAndForm(IEnumerable<EmployeeDTO> employees);
 }

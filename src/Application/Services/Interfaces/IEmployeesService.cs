@@ -50,7 +50,7 @@ public interface IEmployeesService
 
     Task<bool> UnBlock(Employee employee);
 
-    Task<IEnumerable<Employee>> GetFilteredEmployees(IEmployeeFilterDto filter);
+    Task<IEnumerable<Employee>> GetFilteredEmployees(IEmployeeFilter filter);
 
     Task Archive(Employee employee, Department archiveDepartment, string? initiator = null);
 

@@ -4,7 +4,7 @@ using System.Text.Json.Serialization;
 
 namespace Syberia.Integration.Sigur.API.DTO
 {
-    public class DepartamentDTO : DepartamentDTOBase
+    public class DepartmentDTO : DepartmentDTOBase
     {
         [JsonPropertyName("Id")]
         public Nullable<int> Id { get; set; }

@@ -1,0 +1,17 @@
+using Syberia.Integration.Sigur.Application.Services.Interfaces;
+using Syberia.Integration.Sigur.Domain.Models;
+
+namespace Syberia.Integration.Sigur.Application.Services;
+
+public class AccessPointGrammarService(IPluralizationService pluralization) : IAccessPointGrammarService
+{
+    private readonly IPluralizationService rz = pluralization;
+
+    public (int count, string form) GetCountAndForm(IEnumerable<AccessPoint> accessPoints)
+    {
+        var count = accessPoints.Count();
+        var formOfWord = rz.Pluralize(count, "точка доступа",
+            "точки доступа", "точек доступа");
+        return (count, formOfWord);
+    }
+}
