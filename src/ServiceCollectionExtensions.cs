@@ -1,5 +1,6 @@
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.DependencyInjection.Extensions;
 using Syberia.Integration.Sigur.API.Auth;
 using Syberia.Integration.Sigur.API.Interfaces;
 using Syberia.Integration.Sigur.API.Services;
@@ -18,6 +19,7 @@ public static class ServiceCollectionExtensions
     public static IServiceCollection AddSigurIntegration(this IServiceCollection services, IConfiguration configuration)
     {
         services.Configure<SigurOptions>(configuration.GetSection(SigurOptions.SectionName));
+        services.TryAddSingleton(configuration);
         services.AddLogging();
         services.AddHttpClient();
         services.AddSingleton<ITokenManager, SigurTokenManager>();

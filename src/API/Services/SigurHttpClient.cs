@@ -1,7 +1,7 @@
 using System.Net.Http.Headers;
 using System.Text.Json; 
+using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Logging;
-using Microsoft.Extensions.Options;
 using Syberia.Integration.Sigur.API.Auth;
 using Syberia.Integration.Sigur.API.Interfaces;
 
@@ -11,20 +11,20 @@ public class SigurHttpClient : ISigurHttpClient
 {
     private readonly HttpClient _httpClient;
     private readonly ITokenManager _tokenManager;
-    private readonly SigurOptions _options;
+    private readonly IConfiguration _configuration;
     private readonly ILogger _logger;
     private readonly JsonSerializerOptions _jsonOptions;
 
-    public SigurHttpClient(HttpClient httpClient, ITokenManager tokenManager, IOptions<SigurOptions> options, ILogger<SigurHttpClient> logger)
+    public SigurHttpClient(HttpClient httpClient, ITokenManager tokenManager, IConfiguration configuration, ILogger<SigurHttpClient> logger)
     {
         _httpClient = httpClient;
         _tokenManager = tokenManager;
-        _options = options.Value;
+        _configuration = configuration;
         _logger = logger;
         _jsonOptions = new JsonSerializerOptions(JsonSerializerDefaults.Web);
     }
 
-    private string BaseUrl => _options.BaseUrl?.TrimEnd('/') ??
+    private string BaseUrl => _configuration["SigurCreditial:BaseUrl"]?.TrimEnd('/') ??
                               throw new InvalidOperationException("_baseUrl is not configured");
 
     private async Task<HttpRequestMessage> CreateRequestAsync(HttpMethod method, string endpoint, object? content = null)
