@@ -8,14 +8,14 @@ namespace Syberia.Integration.Sigur.API.Services;
 internal sealed partial class SigurApiService
 {
     /// <inheritdoc/>
-    public Task<IEnumerable<PassCardDTO>> GetAllPassCard() => GetAsync<IEnumerable<PassCardDTO>>(PassCardEndpoints.GroupBase);
+    public async Task<IEnumerable<PassCardDTO>> GetAllPassCard() => WithHolders(await GetAsync<IEnumerable<PassCardDTO>>(PassCardEndpoints.GroupBase));
 
     /// <inheritdoc/>
-    public Task<IEnumerable<PassCardDTO>> GetAllPassCardsPaging(int offset, int limit) =>
-        GetAsync<IEnumerable<PassCardDTO>>(PassCardEndpoints.GroupBase + Paging(offset, limit));
+    public async Task<IEnumerable<PassCardDTO>> GetAllPassCardsPaging(int offset, int limit) =>
+        WithHolders(await GetAsync<IEnumerable<PassCardDTO>>(PassCardEndpoints.GroupBase + Paging(offset, limit)));
 
     /// <inheritdoc/>
-    public Task<PassCardDTO> GetPassCardById(int id) => GetAsync<PassCardDTO>($"{PassCardEndpoints.GroupBase}/{id}");
+    public async Task<PassCardDTO> GetPassCardById(int id) => WithHolder(await GetAsync<PassCardDTO>($"{PassCardEndpoints.GroupBase}/{id}"));
 
     /// <inheritdoc/>
     public Task<PassCardDTO> CreatePassCard(PassCardDTOBase pass) => PostAsync<PassCardDTO>(PassCardEndpoints.GroupBase, pass);
@@ -36,12 +36,12 @@ internal sealed partial class SigurApiService
     }
 
     /// <inheritdoc/>
-    public Task<IEnumerable<PassCardDTO>> GetPassCardDtOsByEmployee(EmployeeDTO employee) =>
-        GetLinkedAsync<PassCardDTO>(PassCardEndpoints.AssignEmployee, "employeeId", employee.Id, r => r.CardId, PassCardEndpoints.GroupBase);
+    public async Task<IEnumerable<PassCardDTO>> GetPassCardDtOsByEmployee(EmployeeDTO employee) =>
+        WithHolders(await GetLinkedAsync<PassCardDTO>(PassCardEndpoints.AssignEmployee, "employeeId", employee.Id, r => r.CardId, PassCardEndpoints.GroupBase));
 
     /// <inheritdoc/>
-    public Task<IEnumerable<PassCardDTO>> GetPassCardDtOsByVehicle(VehicleDTO vehicleDto) =>
-        GetLinkedAsync<PassCardDTO>(PassCardEndpoints.AssignVehicle, "vehicleId", vehicleDto.Id, r => r.CardId, PassCardEndpoints.GroupBase);
+    public async Task<IEnumerable<PassCardDTO>> GetPassCardDtOsByVehicle(VehicleDTO vehicleDto) =>
+        WithHolders(await GetLinkedAsync<PassCardDTO>(PassCardEndpoints.AssignVehicle, "vehicleId", vehicleDto.Id, r => r.CardId, PassCardEndpoints.GroupBase));
 
     /// <inheritdoc/>
     public async Task<IEnumerable<PassCardDTO>> DelelePassCardsByEmployee(IEnumerable<PassCardDTO> empPassCards)
@@ -53,7 +53,7 @@ internal sealed partial class SigurApiService
     }
 
     /// <inheritdoc/>
-    public Task<PassCardDTO> UpdatePassCard(PassCardDTO passCard) => PutAsync<PassCardDTO>($"{PassCardEndpoints.GroupBase}/{passCard.Id}", passCard);
+    public async Task<PassCardDTO> UpdatePassCard(PassCardDTO passCard) => WithHolder(await PutAsync<PassCardDTO>($"{PassCardEndpoints.GroupBase}/{passCard.Id}", passCard));
 
     /// <inheritdoc/>
     public Task<bool> DeletePassCard(PassCardDTO passCard)
@@ -63,8 +63,24 @@ internal sealed partial class SigurApiService
     }
 
     /// <inheritdoc/>
-    public Task<IEnumerable<PassCardDTO>> TryGetPassCardDtOsByCodeKey(string codeKey) =>
-        GetAsync<IEnumerable<PassCardDTO>>(PassCardEndpoints.SearchCodeKey + Uri.EscapeDataString(codeKey));
+    public async Task<IEnumerable<PassCardDTO>> TryGetPassCardDtOsByCodeKey(string codeKey) =>
+        WithHolders(await GetAsync<IEnumerable<PassCardDTO>>(PassCardEndpoints.SearchCodeKey + Uri.EscapeDataString(codeKey)));
+
+    /// <summary>
+    /// Sigur называет владельца карты только holderId и type: сотрудник или автомобиль владельца получают этот id
+    /// </summary>
+    private static PassCardDTO WithHolder(PassCardDTO card)
+    {
+        if (card.CardHolder is { Employee: null, Vehicle: null } holder)
+        {
+            if (IsVehicleCard(card)) holder.Vehicle = new VehicleDTO { Id = holder.HolderId };
+            else if (holder.Type == CardHolderTypes.EMP) holder.Employee = new EmployeeDTO { Id = holder.HolderId };
+        }
+
+        return card;
+    }
+
+    private static List<PassCardDTO> WithHolders(IEnumerable<PassCardDTO> cards) => cards.Select(WithHolder).ToList();
 
     private static bool IsVehicleCard(PassCardDTO card) =>
         card.CardHolder is { Type: CardHolderTypes.AUTO_OFFICIAL or "OFFICIAL_AUTO" } or { Vehicle: not null };

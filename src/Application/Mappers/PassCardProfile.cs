@@ -39,7 +39,7 @@ namespace Syberia.Integration.Sigur.Application.Mappers
                 .ForMember(dest => dest.IsGuest, opt => opt.MapFrom(src => src.IsGuest))
                 .ForMember(dest => dest.FormattedCodeKey, opt => opt.MapFrom(src => src.FormattedValue))
                 .ForMember(dest => dest.FormattedCodeKey, opt => opt.MapFrom(src => src.Value))
-                .ForMember(dest => dest.FormatType, opt => opt.MapFrom(src => src.FormatType))
+                .ForMember(dest => dest.FormatType, opt => opt.MapFrom(src => ParseFormatType(src.FormatType)))
                 .ForMember(dest => dest.ExpirationDate, opt => opt.MapFrom(src => src.EndDate))
                 .ForMember(dest => dest.StartDate, opt => opt.MapFrom(src => src.StartDate))
                 .ForMember(dest => dest.CardHolder, opt => opt.MapFrom(src => src.CardHolder));
