@@ -301,7 +301,7 @@ namespace Syberia.Integration.Sigur.Application.Services
                         .Where(e =>
                         {
                             var words = (e.Name ?? string.Empty).Split(' ', StringSplitOptions.RemoveEmptyEntries);
-                            return initials
+                            return words.Length > 0 && words[0].StartsWith(parts[0], StringComparison.OrdinalIgnoreCase) && initials
                                 .Select((initial, i) => words.Length > i + 1 && words[i + 1].StartsWith(initial, StringComparison.OrdinalIgnoreCase))
                                 .All(match => match);
                         })
