@@ -30,7 +30,7 @@ public class PassCardTests(SigurFixture sigur)
     }
 
     private Task<PassCard> NewCard(string? code = null) =>
-        cards.CreatePassCard(new PassCardBase { FormattedCodeKey = code ?? Guid.NewGuid().ToString("N")[..12], FormatType = PassCardFormatType.W58 });
+        cards.CreatePassCard(new PassCardBase { FormattedCodeKey = code ?? Guid.NewGuid().ToString("N")[..12], FormatType = PassCardFormatType.W58, StartDate = Start, ExpirationDate = End });
 
     private async Task<PassCard> Bound(PassCard card, Employee? emp = null, Vehicle? car = null)
     {
@@ -48,6 +48,7 @@ public class PassCardTests(SigurFixture sigur)
         var byId = (await cards.TryGetPassCardById(card.SigurId))!;
         Assert.True(card.SigurId > 0);
         Assert.Equal((card.SigurId, code, PassCardFormatType.W58, false), (byId.SigurId, byId.FormattedCodeKey, byId.FormatType, byId.IsGuest));
+        Assert.Equal((Start, End), (byId.StartDate, byId.ExpirationDate));
         Assert.Null(byId.CardHolder);
     }
 

@@ -69,6 +69,7 @@ namespace Syberia.Integration.Sigur.Application.Mappers
                 .ForMember(dest => dest.FormattedValue, opt => opt.MapFrom(src => src.FormattedCodeKey))
                 .ForMember(dest => dest.FormatType, opt => opt.MapFrom(src => src.FormatType.ToString()))
                 .ForMember(dest => dest.FormatString, opt => opt.MapFrom(src => src.FormatType.ToString()))
+                .ForMember(dest => dest.EndDate, opt => opt.MapFrom(src => src.ExpirationDate))
                 .ForMember(dest => dest.CardHolder, opt => opt.MapFrom(src => src.CardHolder));
 
         }
