@@ -23,7 +23,7 @@ namespace Syberia.Integration.Sigur.Application.Services
         /// <inheritdoc/>
         public async Task<IEnumerable<AccessRule>> GetAccessRulesByVehicleId(int vehicleId)
         {
-            ValidateId(vehicleId, nameof(vehicleId));
+            ValidateSigurId(vehicleId, nameof(vehicleId));
 
             return await ExecuteWithLoggingAndExceptionHandlingAsync(
                 async () => Mapper.Map<IEnumerable<AccessRule>>(await Api.GetAccessRulesForVehicleId(vehicleId)) ?? [],
@@ -39,7 +39,7 @@ namespace Syberia.Integration.Sigur.Application.Services
         /// <inheritdoc/>
         public async Task<IEnumerable<Vehicle>> GetVehiclesByAccessRuleId(int accessRuleId)
         {
-            ValidateId(accessRuleId, nameof(accessRuleId));
+            ValidateSigurId(accessRuleId, nameof(accessRuleId));
 
             return await ExecuteWithLoggingAndExceptionHandlingAsync(
                 async () => Mapper.Map<IEnumerable<Vehicle>>(await Api.GetVehiclesByAccessRuleId(accessRuleId)) ?? [],
@@ -55,7 +55,7 @@ namespace Syberia.Integration.Sigur.Application.Services
         /// <inheritdoc/>
         public async Task RemoveVehicleFromAccessRuleByIds(int vehicleId, int[] ruleIds)
         {
-            ValidateId(vehicleId, nameof(vehicleId));
+            ValidateSigurId(vehicleId, nameof(vehicleId));
             ValidateIds(ruleIds, nameof(ruleIds));
 
             await ExecuteWithLoggingAndExceptionHandlingAsync(
@@ -68,7 +68,7 @@ namespace Syberia.Integration.Sigur.Application.Services
         /// <inheritdoc/>
         public async Task AddVehicleToAccessRuleByIds(int vehicleId, int[] accessRuleIds)
         {
-            ValidateId(vehicleId, nameof(vehicleId));
+            ValidateSigurId(vehicleId, nameof(vehicleId));
             ValidateIds(accessRuleIds, nameof(accessRuleIds));
 
             await ExecuteWithLoggingAndExceptionHandlingAsync(
@@ -121,7 +121,7 @@ namespace Syberia.Integration.Sigur.Application.Services
         /// <inheritdoc/>
         public async Task<AccessRule> GetAccessRuleById(int accessRuleId)
         {
-            ValidateId(accessRuleId, nameof(accessRuleId));
+            ValidateSigurId(accessRuleId, nameof(accessRuleId));
 
             return await ExecuteWithLoggingAndExceptionHandlingAsync(
                 async () =>
@@ -143,7 +143,7 @@ namespace Syberia.Integration.Sigur.Application.Services
         public async Task<AccessRule> UpdateAccessRule(AccessRule accessRule)
         {
             ArgumentNullException.ThrowIfNull(accessRule);
-            ValidateId(accessRule.SigurId, nameof(accessRule.SigurId));
+            ValidateSigurId(accessRule.SigurId, nameof(accessRule.SigurId));
 
             return await ExecuteWithLoggingAndExceptionHandlingAsync(
                 async () =>
@@ -168,7 +168,7 @@ namespace Syberia.Integration.Sigur.Application.Services
         /// <inheritdoc/>
         public async Task<bool> DeleteAccessRuleById(int accessRuleId)
         {
-            ValidateId(accessRuleId, nameof(accessRuleId));
+            ValidateSigurId(accessRuleId, nameof(accessRuleId));
 
             return await ExecuteWithLoggingAndExceptionHandlingAsync(
                 () => Api.DeleteAccessRule(accessRuleId),
@@ -224,7 +224,7 @@ namespace Syberia.Integration.Sigur.Application.Services
         /// <inheritdoc/>
         public async Task<IEnumerable<AccessRule>> GetAccessRulesByEmployeeId(int employeeId)
         {
-            ValidateId(employeeId, nameof(employeeId));
+            ValidateSigurId(employeeId, nameof(employeeId));
 
             return await ExecuteWithLoggingAndExceptionHandlingAsync(
                 async () => Mapper.Map<IEnumerable<AccessRule>>(await Api.GetAccessRulesForEmployeeId(employeeId)) ?? [],
@@ -240,7 +240,7 @@ namespace Syberia.Integration.Sigur.Application.Services
         /// <inheritdoc/>
         public async Task<IEnumerable<Employee>> GetEmployeesByAccessRuleId(int accessRuleId)
         {
-            ValidateId(accessRuleId, nameof(accessRuleId));
+            ValidateSigurId(accessRuleId, nameof(accessRuleId));
 
             return await ExecuteWithLoggingAndExceptionHandlingAsync(
                 async () => Mapper.Map<IEnumerable<Employee>>(await Api.GetEmployeesByAccessRuleId(accessRuleId)) ?? [],
@@ -256,7 +256,7 @@ namespace Syberia.Integration.Sigur.Application.Services
         /// <inheritdoc/>
         public async Task AddEmployeeToAccessRuleByIds(int employee, int[] accessRuleIds)
         {
-            ValidateId(employee, nameof(employee));
+            ValidateSigurId(employee, nameof(employee));
             ValidateIds(accessRuleIds, nameof(accessRuleIds));
 
             await ExecuteWithLoggingAndExceptionHandlingAsync(
@@ -269,7 +269,7 @@ namespace Syberia.Integration.Sigur.Application.Services
         /// <inheritdoc/>
         public async Task RemoveEmployeeFromAccessRuleByIds(int employee, int[] accessRuleIds)
         {
-            ValidateId(employee, nameof(employee));
+            ValidateSigurId(employee, nameof(employee));
             ValidateIds(accessRuleIds, nameof(accessRuleIds));
 
             await ExecuteWithLoggingAndExceptionHandlingAsync(
@@ -290,20 +290,6 @@ namespace Syberia.Integration.Sigur.Application.Services
                 "подписке сотрудников на правила доступа",
                 () => Logger.LogInformation("Начало подписки сотрудников ({EmployeeCount}) на правила доступа ({RuleCount})", employeeIds.Length, accessRuleIds.Length),
                 () => Logger.LogInformation("Сотрудники {EmployeeIds} подписаны на правила доступа {RuleIds}", employeeIds, accessRuleIds));
-        }
-
-        /// <summary>
-        /// Валидирует идентификатор: должен быть больше нуля.
-        /// </summary>
-        private void ValidateId(int id, string paramName)
-        {
-            if (id > 0)
-            {
-                return;
-            }
-
-            Logger.LogWarning("Недопустимый идентификатор '{Param}': {Id}. Должен быть больше 0.", paramName, id);
-            throw new SigurIntegrationException("Некорректный идентификатор", new ArgumentOutOfRangeException(paramName));
         }
 
         /// <summary>

@@ -22,15 +22,7 @@ namespace Syberia.Integration.Sigur.Application.Services
         /// <inheritdoc/>
         public Task<IReadOnlyCollection<AdmissionDocumentPattern>> GetAllAsyncPaging(int offset, int limit)
         {
-            if (limit < 0 || limit > 3000)
-            {
-                limit = 3000;
-            }
-            if (offset < 0)
-            {
-                Logger.LogWarning("Попытка получения списка документов с невалидным стартовым индексом - значение обязано быть положительным");
-                throw new SigurIntegrationException("Некорректный стартовый индекс документа", new ArgumentOutOfRangeException(nameof(offset)));
-            }
+            limit = ValidatePaging(offset, limit);
 
             return GetDocumentsAsync(
                 () => Api.GetAllAdmissionDocumentsPaging(offset, limit),
@@ -60,7 +52,7 @@ namespace Syberia.Integration.Sigur.Application.Services
         public Task<AdmissionDocumentPattern> UpdateAsync(AdmissionDocumentPattern admissionDocumentPattern)
         {
             ArgumentNullException.ThrowIfNull(admissionDocumentPattern);
-            ValidateId(admissionDocumentPattern.SigurId, nameof(admissionDocumentPattern.SigurId));
+            ValidateSigurId(admissionDocumentPattern.SigurId, nameof(admissionDocumentPattern.SigurId));
 
             return ExecuteWithLoggingAndExceptionHandlingAsync(
                 async () =>
@@ -100,7 +92,7 @@ namespace Syberia.Integration.Sigur.Application.Services
         public Task<AdmissionDocumentPattern> DeleteAsync(AdmissionDocumentPattern admissionDocumentPattern)
         {
             ArgumentNullException.ThrowIfNull(admissionDocumentPattern);
-            ValidateId(admissionDocumentPattern.SigurId, nameof(admissionDocumentPattern.SigurId));
+            ValidateSigurId(admissionDocumentPattern.SigurId, nameof(admissionDocumentPattern.SigurId));
 
             return ExecuteWithLoggingAndExceptionHandlingAsync(
                 async () =>
@@ -155,7 +147,7 @@ namespace Syberia.Integration.Sigur.Application.Services
         public Task<IReadOnlyCollection<AdmissionDocumentPattern>> GetByVehicleAsync(Vehicle vehicle)
         {
             ArgumentNullException.ThrowIfNull(vehicle);
-            ValidateId(vehicle.SigurId, nameof(vehicle.SigurId));
+            ValidateSigurId(vehicle.SigurId, nameof(vehicle.SigurId));
 
             return GetDocumentsAsync(
                 () => Api.GetVehicleAdmissionDocuments(Mapper.Map<VehicleDTO>(vehicle)),
@@ -169,7 +161,7 @@ namespace Syberia.Integration.Sigur.Application.Services
         public Task<IReadOnlyCollection<AdmissionDocumentPattern>> GetByEmployeeAsync(Employee employee)
         {
             ArgumentNullException.ThrowIfNull(employee);
-            ValidateId(employee.SigurId, nameof(employee.SigurId));
+            ValidateSigurId(employee.SigurId, nameof(employee.SigurId));
 
             return GetDocumentsAsync(
                 () => Api.GetEmployeeAdmissionDocuments(Mapper.Map<EmployeeDTO>(employee)),
@@ -184,7 +176,7 @@ namespace Syberia.Integration.Sigur.Application.Services
         {
             ArgumentNullException.ThrowIfNull(vehicle);
             ArgumentNullException.ThrowIfNull(admissionDocuments);
-            ValidateId(vehicle.SigurId, nameof(vehicle.SigurId));
+            ValidateSigurId(vehicle.SigurId, nameof(vehicle.SigurId));
 
             var plate = sm.MaskLicensePlate(vehicle.lpNumber ?? "<без номера>");
             return ExecuteWithLoggingAndExceptionHandlingAsync(
@@ -202,7 +194,7 @@ namespace Syberia.Integration.Sigur.Application.Services
         {
             ArgumentNullException.ThrowIfNull(employee);
             ArgumentNullException.ThrowIfNull(admissionDocuments);
-            ValidateId(employee.SigurId, nameof(employee.SigurId));
+            ValidateSigurId(employee.SigurId, nameof(employee.SigurId));
 
             var name = sm.MaskFullName(employee.Name ?? string.Empty);
             return ExecuteWithLoggingAndExceptionHandlingAsync(
@@ -235,15 +227,6 @@ namespace Syberia.Integration.Sigur.Application.Services
             var (count, word) = gs.GetCountAndForm(
                 documents.Select(d => new AdmissionDocument { PatternId = d.SigurId, Value = d.Value }));
             Logger.LogInformation(message, [count, word, .. args]);
-        }
-
-        /// <summary>
-        /// Валидирует идентификатор.
-        /// </summary>
-        private static void ValidateId(int id, string paramName)
-        {
-            if (id <= 0)
-                throw new SigurIntegrationException("Некорректный идентификатор", new ArgumentOutOfRangeException(paramName, id, null));
         }
     }
 }

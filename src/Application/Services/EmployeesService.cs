@@ -30,7 +30,7 @@ namespace Syberia.Integration.Sigur.Application.Services
                 Logger.LogError("Имя сотрудника не задано. Создание отменено.");
                 throw new SigurIntegrationException("Невалидное имя сотрудника", new ArgumentNullException(nameof(employee.Name)));
             }
-            ValidateId(department.SigurId ?? 0, nameof(department.SigurId));
+            ValidateSigurId(department.SigurId ?? 0, nameof(department.SigurId));
 
             var dto = Mapper.Map<EmployeeDTOBase>(employee);
             dto.DepartmentId = department.SigurId;
@@ -55,7 +55,7 @@ namespace Syberia.Integration.Sigur.Application.Services
         /// <inheritdoc/>
         public Task<Employee?> GetEmployeeById(int id)
         {
-            ValidateId(id);
+            ValidateSigurId(id);
 
             return GetEntityByIdAsync<EmployeeDTO, Employee?>(
                 id,
@@ -84,15 +84,7 @@ namespace Syberia.Integration.Sigur.Application.Services
         /// <inheritdoc/>
         public async Task<IReadOnlyCollection<Employee>> GetAllEmployeesPaging(int offset, int limit)
         {
-            if (limit < 0 || limit > 3000)
-            {
-                limit = 3000;
-            }
-            if (offset < 0)
-            {
-                Logger.LogWarning("Попытка получения списка сотрудников с невалидным стартовым индексом - значение обязано быть положительным");
-                throw new SigurIntegrationException("Некорректный стартовый индекс сотрудника", new ArgumentOutOfRangeException(nameof(offset)));
-            }
+            limit = ValidatePaging(offset, limit);
 
             return await ExecuteWithLoggingAndExceptionHandlingAsync(
                 async () => Mapper.Map<List<Employee>>(await Api.GetAllEmployeesPaging(offset, limit)),
@@ -253,7 +245,7 @@ namespace Syberia.Integration.Sigur.Application.Services
         {
             ValidateEmployee(employee);
             ArgumentNullException.ThrowIfNull(archiveDepartment);
-            ValidateId(archiveDepartment.SigurId ?? 0, nameof(archiveDepartment.SigurId));
+            ValidateSigurId(archiveDepartment.SigurId ?? 0, nameof(archiveDepartment.SigurId));
 
             var masked = Mask(employee);
             var maskedInitiator = initiator is null ? "не указан" : sm.MaskFullName(initiator);
@@ -336,19 +328,10 @@ namespace Syberia.Integration.Sigur.Application.Services
 
         private string Mask(EmployeeBase employee) => sm.MaskFullName(employee.Name ?? string.Empty);
 
-        private static void ValidateEmployee(Employee employee)
+        private void ValidateEmployee(Employee employee)
         {
             ArgumentNullException.ThrowIfNull(employee);
-            ValidateId(employee.SigurId, nameof(employee.SigurId));
-        }
-
-        /// <summary>
-        /// Валидирует идентификатор записи.
-        /// </summary>
-        private static void ValidateId(int id, string paramName = "id")
-        {
-            if (id <= 0)
-                throw new SigurIntegrationException("Некорректный идентификатор записи", new ArgumentOutOfRangeException(paramName, id, null));
+            ValidateSigurId(employee.SigurId, nameof(employee.SigurId));
         }
     }
 }

@@ -68,7 +68,7 @@ namespace Syberia.Integration.Sigur.Application.Services
         /// <inheritdoc/>
         public Task<Position?> GetPositionById(int positionId)
         {
-            ValidateId(positionId, nameof(positionId));
+            ValidateSigurId(positionId, nameof(positionId));
 
             return GetEntityByIdAsync<PositionDto, Position?>(
                 positionId,
@@ -107,7 +107,7 @@ namespace Syberia.Integration.Sigur.Application.Services
         public async Task<bool> DeletePosition(Position positionToDelete)
         {
             ArgumentNullException.ThrowIfNull(positionToDelete);
-            ValidateId(positionToDelete.SigurId, nameof(positionToDelete.SigurId));
+            ValidateSigurId(positionToDelete.SigurId, nameof(positionToDelete.SigurId));
 
             return await ExecuteWithLoggingAndExceptionHandlingAsync(
                 () => Api.DeleteProfession(Mapper.Map<PositionDto>(positionToDelete)),
@@ -125,7 +125,7 @@ namespace Syberia.Integration.Sigur.Application.Services
         public async Task<Position> UpdatePosition(Position positionToUpdate)
         {
             ArgumentNullException.ThrowIfNull(positionToUpdate);
-            ValidateId(positionToUpdate.SigurId, nameof(positionToUpdate.SigurId));
+            ValidateSigurId(positionToUpdate.SigurId, nameof(positionToUpdate.SigurId));
 
             return await ExecuteWithLoggingAndExceptionHandlingAsync(
                 async () =>
@@ -197,15 +197,6 @@ namespace Syberia.Integration.Sigur.Application.Services
         {
             var (count, word) = gs.GetCountAndForm(positions);
             Logger.LogInformation(message, count, word);
-        }
-
-        /// <summary>
-        /// Валидирует идентификатор должности.
-        /// </summary>
-        private static void ValidateId(int id, string paramName)
-        {
-            if (id <= 0)
-                throw new SigurIntegrationException("Некорректный идентификатор должности", new ArgumentOutOfRangeException(paramName, id, null));
         }
     }
 }

@@ -97,4 +97,32 @@ internal abstract class SigurIntegrationServiceBase(ISigurApiService api, IMappe
             $"создании записи '{entityName}'",
             onStart,
             onSuccess);
+
+    /// <summary>
+    /// Идентификатор записи СКУД должен быть больше нуля
+    /// </summary>
+    protected void ValidateSigurId(int id, string paramName = "id")
+    {
+        if (id > 0)
+        {
+            return;
+        }
+
+        Logger.LogWarning("Недопустимый идентификатор '{Param}': {Id}. Должен быть больше 0.", paramName, id);
+        throw new SigurIntegrationException("Некорректный идентификатор", new ArgumentOutOfRangeException(paramName, id, null));
+    }
+
+    /// <summary>
+    /// Проверяет стартовый индекс пагинации; limit вне диапазона [0–3000] становится 3000
+    /// </summary>
+    protected int ValidatePaging(int offset, int limit)
+    {
+        if (offset < 0)
+        {
+            Logger.LogWarning("Попытка получения списка с невалидным стартовым индексом {Offset} - значение обязано быть положительным", offset);
+            throw new SigurIntegrationException("Некорректный стартовый индекс", new ArgumentOutOfRangeException(nameof(offset)));
+        }
+
+        return limit is < 0 or > 3000 ? 3000 : limit;
+    }
 }

@@ -24,15 +24,7 @@ namespace Syberia.Integration.Sigur.Application.Services
         /// <inheritdoc/>
         public async Task<IReadOnlyCollection<Vehicle>> GetVehiclesPaging(int offset, int limit)
         {
-            if (limit < 0 || limit > 3000)
-            {
-                limit = 3000;
-            }
-            if (offset < 0)
-            {
-                Logger.LogWarning("Попытка получения списка транспортных средств с невалидным стартовым индексом - значение обязано быть положительным");
-                throw new SigurIntegrationException("Некорректный стартовый индекс транспортного средства", new ArgumentOutOfRangeException(nameof(offset)));
-            }
+            limit = ValidatePaging(offset, limit);
 
             return await ExecuteWithLoggingAndExceptionHandlingAsync(
                 async () =>
@@ -268,7 +260,7 @@ namespace Syberia.Integration.Sigur.Application.Services
         /// <inheritdoc/>
         public async Task<Vehicle?> GetVehicleById(int vehicleId)
         {
-            ValidateId(vehicleId, nameof(vehicleId));
+            ValidateSigurId(vehicleId, nameof(vehicleId));
 
             return await GetEntityByIdAsync<VehicleDTO, Vehicle>(
                 vehicleId,
@@ -515,21 +507,7 @@ namespace Syberia.Integration.Sigur.Application.Services
         private void ValidateVehicle(Vehicle vehicle)
         {
             ArgumentNullException.ThrowIfNull(vehicle);
-            ValidateId(vehicle.SigurId, nameof(vehicle.SigurId));
-        }
-
-        /// <summary>
-        /// Валидирует идентификатор транспортного средства.
-        /// </summary>
-        private void ValidateId(int id, string paramName)
-        {
-            if (id > 0)
-            {
-                return;
-            }
-
-            Logger.LogWarning("Недопустимый идентификатор транспортного средства: {Id}. Должен быть больше 0.", id);
-            throw new SigurIntegrationException("Некорректный идентификатор транспортного средства", new ArgumentOutOfRangeException(paramName));
+            ValidateSigurId(vehicle.SigurId, nameof(vehicle.SigurId));
         }
     }
 }
