@@ -145,7 +145,7 @@ public sealed class SigurStore
             if (right.Field == "cardId" && HolderRow(IdOf(row, "cardId")) is { } held && IdOf(held, left.Field) != IdOf(row, left.Field))
                 throw new SigurStubException(409, "DuplicateObject", $"Карта {IdOf(row, "cardId")} уже привязана к другому владельцу");
         Unbind(path, rows);
-        _bindings[path].AddRange(rows);
+        _bindings[path].AddRange(rows.DistinctBy(r => (IdOf(r, left.Field), IdOf(r, right.Field))));
     }
 
     internal void Unbind(string path, JsonObject[] rows)
@@ -212,6 +212,8 @@ public sealed class SigurStore
     private JsonObject View(string name, JsonObject entity)
     {
         var view = entity.DeepClone().AsObject();
+        if (name == "departments")
+            view["hasChildren"] = _entities[name].Values.Any(o => (int?)o["parentId"] == IdOf(view));
         if (name != "cards")
             return view;
         var row = HolderRow(IdOf(view));

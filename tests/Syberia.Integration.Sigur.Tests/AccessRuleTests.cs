@@ -41,10 +41,13 @@ public class AccessRuleTests(SigurFixture sigur)
     [Fact]
     public async Task UpdatesKnownRuleAndReturnsUnknownAsGiven()
     {
-        var rule = await rules.TryCreateAccessRule(new AccessRuleBase { Name = "Склад" });
+        var points = await Points();
+        var rule = await rules.TryCreateAccessRule(new AccessRuleBase { Name = "Склад", AccessPointIds = points });
         rule.Name = "Склад (ночь)";
 
-        Assert.Equal("Склад (ночь)", (await rules.UpdateAccessRule(rule)).Name);
+        var updated = await rules.UpdateAccessRule(rule);
+        Assert.Equal("Склад (ночь)", updated.Name);
+        Assert.Equal(points, updated.AccessPointIds.Order());
         Assert.Equal("Склад (ночь)", (await rules.GetAccessRuleById(rule.SigurId)).Name);
         var unknown = new AccessRule { SigurId = 999_999, Name = "Нет такого" };
         Assert.Same(unknown, await rules.UpdateAccessRule(unknown));

@@ -22,6 +22,7 @@ public class DepartmentTests(SigurFixture sigur)
 
         var byId = await departments.GetDepartmentById(child.SigurId!.Value);
         Assert.Equal((prefix + " Бухгалтерия", head.SigurId), (byId.Name, byId.ParentId));
+        Assert.True(byId.HasChildren);
         Assert.Contains(await departments.GetAllDepartments(), d => d.SigurId == grandChild.SigurId);
         Assert.Equal([child.SigurId], (await departments.GetDepartmentsByName(prefix + " Бух")).Select(d => d.SigurId));
 

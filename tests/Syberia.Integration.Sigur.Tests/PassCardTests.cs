@@ -72,7 +72,9 @@ public class PassCardTests(SigurFixture sigur)
     public async Task FoundByCodeKeyAndDuplicateCodeIsRefused()
     {
         var card = await NewCard();
+        var longer = await NewCard(card.FormattedCodeKey + "5");
 
+        Assert.DoesNotContain(await cards.TryGetPassCardsByCodeKey(card.FormattedCodeKey), c => c.SigurId == longer.SigurId);
         Assert.Equal([card.SigurId], (await cards.TryGetPassCardsByCodeKey(card.FormattedCodeKey)).Select(c => c.SigurId));
         Assert.Empty(await cards.TryGetPassCardsByCodeKey(Guid.NewGuid().ToString("N")));
         var duplicate = await Assert.ThrowsAsync<SigurException>(() => NewCard(card.FormattedCodeKey));

@@ -64,7 +64,8 @@ internal sealed partial class SigurApiService
 
     /// <inheritdoc/>
     public async Task<IEnumerable<PassCardDTO>> TryGetPassCardDtOsByCodeKey(string codeKey) =>
-        WithHolders(await GetAsync<IEnumerable<PassCardDTO>>(PassCardEndpoints.SearchCodeKey + Uri.EscapeDataString(codeKey)));
+        WithHolders((await GetAsync<IEnumerable<PassCardDTO>>(PassCardEndpoints.SearchCodeKey + Uri.EscapeDataString(codeKey)))
+            .Where(c => string.Equals(c.Value, codeKey, StringComparison.OrdinalIgnoreCase)));
 
     /// <summary>
     /// Sigur называет владельца карты только holderId и type: сотрудник или автомобиль владельца получают этот id

@@ -153,7 +153,9 @@ namespace Syberia.Integration.Sigur.Application.Services
                         var updated = await Api.UpdateAccessRule(Mapper.Map<AccessRuleDTO>(accessRule))
                                       ?? throw new SigurIntegrationException(
                                           $"СКУД не вернул обновлённое правило доступа (ID: {accessRule.SigurId}).");
-                        return Mapper.Map<AccessRule>(updated);
+                        var rule = Mapper.Map<AccessRule>(updated);
+                        rule.AccessPointIds = (await Api.GetAccessPointsByAccessRuleId(rule.SigurId)).Select(b => b.AccessPointId).ToArray();
+                        return rule;
                     }
                     catch (SigurException ex) when (ex.ErrorCode == SigurErrorCode.ObjectNotFound)
                     {
