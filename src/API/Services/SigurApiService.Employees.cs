@@ -41,7 +41,7 @@ internal sealed partial class SigurApiService
     public async Task<EmployeeDTO> GetEmployeeByCodeKey(string codeKey)
     {
         var holder = (await TryGetPassCardDtOsByCodeKey(codeKey))
-            .FirstOrDefault(c => string.Equals(c.Value, codeKey, StringComparison.OrdinalIgnoreCase) && c.CardHolder?.Type == CardHolderTypes.EMP)
+            .FirstOrDefault(c => c.CardHolder?.Type == CardHolderTypes.EMP)
             ?.CardHolder ?? throw new SigurException(SigurErrorCode.ObjectNotFound);
         return await GetEmployeeById(holder.HolderId);
     }
