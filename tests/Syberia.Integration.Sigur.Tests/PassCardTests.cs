@@ -57,9 +57,9 @@ public class PassCardTests(SigurFixture sigur)
     {
         await NewCard();
         // карта, заведённая в Sigur с форматом, которого нет в PassCardFormatType
-        var foreign = await sigur.Get<ISigurApiService>().CreatePassCard(new PassCardDTOBase { Value = Guid.NewGuid().ToString("N"), FormatType = "W26" });
+        var foreign = await sigur.Get<ISigurApiService>().CreatePassCard(new PassCardDTOBase { Value = Guid.NewGuid().ToString("N"), FormattedValue = "026,12345", FormatType = "W26" });
         var all = (await cards.GetAllPassCards()).ToDictionary(c => c.SigurId);
-        Assert.Equal(PassCardFormatType.Unkown, all[foreign.Id].FormatType);
+        Assert.Equal((PassCardFormatType.Unkown, "026,12345"), (all[foreign.Id].FormatType, all[foreign.Id].FormattedCodeKey));
 
         var firstPage = await cards.GetAllPassCardsPaging(0, 1);
         var rest = await cards.GetAllPassCardsPaging(1, 0);

@@ -81,9 +81,17 @@ namespace Syberia.Integration.Sigur.API.Auth
 
         public void ClearTokens()
         {
-            _accessToken = null;
-            _refreshToken = null;
-            _tokenExpiry = DateTime.MinValue;
+            _tokenLock.Wait();
+            try
+            {
+                _accessToken = null;
+                _refreshToken = null;
+                _tokenExpiry = DateTime.MinValue;
+            }
+            finally
+            {
+                _tokenLock.Release();
+            }
             _logger.LogDebug("Tokens have been cleared");
         }
 
@@ -150,20 +158,20 @@ namespace Syberia.Integration.Sigur.API.Auth
             var requestUri = new Uri(new Uri(_options.BaseUrl), _options.AuthEndpoint);
             _logger.LogDebug("Sending authentication request to {0}", requestUri);
 
-            var request = new HttpRequestMessage(HttpMethod.Post, requestUri)
+            using var request = new HttpRequestMessage(HttpMethod.Post, requestUri)
             {
                 Content = JsonContent.Create(authRequest)
             };
 
            var client = _httpClientFactory.CreateClient();
 
-            var response = await client.SendAsync(request).ConfigureAwait(false);
+            using var response = await client.SendAsync(request).ConfigureAwait(false);
 
             if (!response.IsSuccessStatusCode)
             {
                 var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
-                _logger.LogError("Authentication failed with status code ", response.StatusCode, content);
-                throw new AuthenticationException("Authentication failed with status code ");
+                _logger.LogError("Authentication failed with status code {StatusCode} - {Error}", response.StatusCode, content);
+                throw new AuthenticationException($"Authentication failed with status code {response.StatusCode}. {content}");
             }
 
             var result = await response.Content.ReadFromJsonAsync<AuthResponse>().ConfigureAwait(false);
@@ -190,7 +198,7 @@ namespace Syberia.Integration.Sigur.API.Auth
             var requestUri = new Uri(new Uri(_options.BaseUrl), _options.RefreshEndpoint);
             _logger.LogDebug("Sending refresh request to {Url}", requestUri);
 
-            var request = new HttpRequestMessage(HttpMethod.Post, requestUri)
+            using var request = new HttpRequestMessage(HttpMethod.Post, requestUri)
             {
                 Content = JsonContent.Create(refreshRequest)
             };
@@ -198,7 +206,7 @@ namespace Syberia.Integration.Sigur.API.Auth
             // Просто создаем клиент
             var client = _httpClientFactory.CreateClient();
 
-            var response = await client.SendAsync(request).ConfigureAwait(false);
+            using var response = await client.SendAsync(request).ConfigureAwait(false);
 
             if (!response.IsSuccessStatusCode)
             {

@@ -84,7 +84,7 @@ internal sealed partial class SigurApiService
     private static List<PassCardDTO> WithHolders(IEnumerable<PassCardDTO> cards) => cards.Select(WithHolder).ToList();
 
     private static bool IsVehicleCard(PassCardDTO card) =>
-        card.CardHolder is { Type: CardHolderTypes.AUTO_OFFICIAL or "OFFICIAL_AUTO" } or { Vehicle: not null };
+        card.CardHolder is { Type: CardHolderTypes.AUTO_OFFICIAL } or { Vehicle: not null };
 
     private static UpdateEmployeeTimePassCard EmployeeCardRow(PassCardDTO card) =>
         new() { EmployeeId = card.CardHolder!.HolderId, CardId = card.Id, StartDate = card.StartDate, EndDate = card.EndDate };

@@ -49,7 +49,7 @@ internal sealed partial class SigurApiService : ISigurApiService
 
 
         string? content1 = null;
-        if (response.Content != null && response.Content.Headers.ContentLength > 0)
+        if (response.Content != null && response.Content.Headers.ContentLength != 0)
         {
             content1 = await response.Content.ReadAsStringAsync();
         }

@@ -93,7 +93,7 @@ public class SigurHttpClient : ISigurHttpClient
         }
         catch (Exception ex) when (ex is AuthenticationException or HttpRequestException or JsonException)
         {
-            _logger.LogError(ex.Message, $"Error in {method} request to {endpoint}");
+            _logger.LogError(ex, "Error in {Method} request to {Endpoint}", method, endpoint);
 
             if (throwOnError) throw;
 

@@ -328,7 +328,7 @@ internal sealed class AccessPointsService(
     /// <inheritdoc/>
     public async Task UnSigningAccessPointFromAccessRule(int[] accessRuleIds, int[] accessPointsIds)
     {
-        ValidateAccessRuleAndPointIds(accessRuleIds, accessPointsIds, "отвязке");
+        (accessRuleIds, accessPointsIds) = ValidateAccessRuleAndPointIds(accessRuleIds, accessPointsIds, "отвязке");
 
         await ExecuteWithLoggingAndExceptionHandlingAsync(
             () => Api.UnAssignAccessPointToAccessRuleIds(accessRuleIds, accessPointsIds),
@@ -343,7 +343,7 @@ internal sealed class AccessPointsService(
         var ruleIds = accessRuleIds?.ToArray() ?? [];
         var pointIds = accessPointsIds?.ToArray() ?? [];
 
-        ValidateAccessRuleAndPointIds(ruleIds, pointIds, "привязке");
+        (ruleIds, pointIds) = ValidateAccessRuleAndPointIds(ruleIds, pointIds, "привязке");
 
         await ExecuteWithLoggingAndExceptionHandlingAsync(
             () => Api.AssignAccessPointToAccessRuleIds(ruleIds, pointIds),
@@ -358,7 +358,8 @@ internal sealed class AccessPointsService(
     /// <param name="ruleIds">The array of access rule identifiers to validate.</param>
     /// <param name="pointIds">The array of access point identifiers to validate.</param>
     /// <param name="operationType">The type of operation (e.g., "привязке" or "отвязке") to include in warning and error messages.</param>
-    private void ValidateAccessRuleAndPointIds(int[] ruleIds, int[] pointIds, string operationType)
+    /// <returns>The distinct identifiers greater than 0.</returns>
+    private (int[] RuleIds, int[] PointIds) ValidateAccessRuleAndPointIds(int[] ruleIds, int[] pointIds, string operationType)
     {
         if (!ruleIds.Any())
         {
@@ -390,6 +391,8 @@ internal sealed class AccessPointsService(
             Logger.LogWarning(message);
             throw new SigurIntegrationException(message);
         }
+
+        return (validRuleIds, validPointIds);
     }
 
     /// <inheritdoc/>

@@ -159,7 +159,7 @@ namespace Syberia.Integration.Sigur.Application.Services
             }
             catch (Exception ex)
             {
-                _logger.LogError(ex.Message,
+                _logger.LogError(ex,
                     "An error occurred while retrieving the department record by ID '{Id}'.",
                     departamentId);
                 return null;
@@ -192,13 +192,13 @@ namespace Syberia.Integration.Sigur.Application.Services
             }
             catch (Exception ex)
             {
-                _logger.LogError(ex.Message, "An error occurred while retrieving all departments.");
+                _logger.LogError(ex, "An error occurred while retrieving all departments.");
                 return null;
             }
         }
         public async Task<Department?> UpdateDepartment(Department departament)
         {
-            if (departament == null || departament.SigurId < 0)
+            if (departament == null || departament.SigurId is null or < 0)
             {
                 _logger.LogWarning("The index must be a positive number.");
                 return null;
@@ -219,6 +219,10 @@ namespace Syberia.Integration.Sigur.Application.Services
                 _logger.LogDebug(
                     "DepartmentBase '{name}' information updated successfully.",
                     updatedDepartament.Name);
+            }
+            else
+            {
+                return null;
             }
 
             var department = new Department()
@@ -255,7 +259,7 @@ namespace Syberia.Integration.Sigur.Application.Services
 
             var updatedDepartments = await _api.UpdateDepartamentsOrNull(apiDepartments);
 
-            if (updatedDepartments?.Count() != 0)
+            if (updatedDepartments?.Count() > 0)
             {
                 var updateDepartments = _mapper.Map<IEnumerable<Department>>(updatedDepartments);
 

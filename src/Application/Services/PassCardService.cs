@@ -176,7 +176,7 @@ namespace Syberia.Integration.Sigur.Application.Services
                     var countProcessed = rawPasses?.Count() ?? 0;
                     Logger.LogDebug("Запрос карт пропуска завершён. Получено записей: {Count}, Время выполнения: {DurationMs} мс.", countProcessed, elapsedMs);
 
-                    if (!rawPasses.Any())
+                    if (rawPasses?.Any() != true)
                     {
                         Logger.LogDebug("СКУД вернул пустой список карт пропуска.");
                         return [];
@@ -590,7 +590,7 @@ namespace Syberia.Integration.Sigur.Application.Services
         private CardHolderDTO CreateCardHolderDto(Vehicle vehicle) => new()
         {
             HolderId = vehicle.SigurId,
-            Type = "OFFICIAL_AUTO",
+            Type = "AUTO_OFFICIAL",
             Vehicle = Mapper.Map<VehicleDTO>(vehicle)
         };
 

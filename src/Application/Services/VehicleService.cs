@@ -152,7 +152,9 @@ namespace Syberia.Integration.Sigur.Application.Services
                     var updated = new List<Vehicle>();
                     foreach (var vehicle in validVehicles)
                     {
-                        updated.Add(Mapper.Map<Vehicle>(await Api.UpdateVehicle(Mapper.Map<VehicleDTO>(vehicle))));
+                        updated.Add(Mapper.Map<Vehicle>(await Api.UpdateVehicle(Mapper.Map<VehicleDTO>(vehicle))
+                                    ?? throw new SigurIntegrationException(
+                                        $"СКУД не вернул обновлённое транспортное средство (ID: {vehicle.SigurId}).")));
                     }
                     return updated;
                 },
