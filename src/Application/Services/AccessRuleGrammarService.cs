@@ -5,12 +5,12 @@ namespace Syberia.Integration.Sigur.Application.Services;
 
 public class AccessRuleGrammarService(IPluralizationService pluralization) : IAccessRuleGrammarService
 {
-    private readonly IPluralizationService rz = pluralization;
+    private readonly IPluralizationService _pluralization = pluralization;
 
     public (int count, string form) GetCountAndForm(IEnumerable<AccessRule> rules)
     {
         var count = rules.Count();
-        var formOfWord = rz.Pluralize(count, "правило доступа", 
+        var formOfWord = _pluralization.Pluralize(count, "правило доступа", 
             "правила доступа", "правил доступа");
         return (count, formOfWord);
     }

@@ -16,9 +16,9 @@ namespace Syberia.Integration.Sigur.Application.Services
     ) : SigurIntegrationServiceBase(api, mapper, logger),
         IAccessRulesService
     {
-        private readonly IAccessRuleGrammarService rg = accessRuleGrammarService;
-        private readonly IEmployeeGrammarService eg = employeeGrammarService;
-        private readonly IVehicleGrammarService vg = vehicleGrammarService;
+        private readonly IAccessRuleGrammarService _accessRuleGrammarService = accessRuleGrammarService;
+        private readonly IEmployeeGrammarService _employeeGrammarService = employeeGrammarService;
+        private readonly IVehicleGrammarService _vehicleGrammarService = vehicleGrammarService;
 
         /// <inheritdoc/>
         public async Task<IEnumerable<AccessRule>> GetAccessRulesByVehicleId(int vehicleId)
@@ -31,7 +31,7 @@ namespace Syberia.Integration.Sigur.Application.Services
                 () => Logger.LogInformation("Начало получения правил доступа транспортного средства ID {Id}", vehicleId),
                 rules =>
                 {
-                    var (count, form) = rg.GetCountAndForm(rules);
+                    var (count, form) = _accessRuleGrammarService.GetCountAndForm(rules);
                     Logger.LogInformation("Для транспортного средства ID {Id} получено {Count} {RuleNotice}.", vehicleId, count, form);
                 });
         }
@@ -47,7 +47,7 @@ namespace Syberia.Integration.Sigur.Application.Services
                 () => Logger.LogInformation("Начало получения транспортных средств правила доступа ID {Id}", accessRuleId),
                 vehicles =>
                 {
-                    var (count, form) = vg.GetCountAndForm(vehicles);
+                    var (count, form) = _vehicleGrammarService.GetCountAndForm(vehicles);
                     Logger.LogInformation("Для правила доступа ID {Id} получено {Count} {VehicleNotice}.", accessRuleId, count, form);
                 });
         }
@@ -113,7 +113,7 @@ namespace Syberia.Integration.Sigur.Application.Services
                 () => Logger.LogInformation("Начало операции получения списка правил доступа из СКУД."),
                 rules =>
                 {
-                    var (count, form) = rg.GetCountAndForm(rules);
+                    var (count, form) = _accessRuleGrammarService.GetCountAndForm(rules);
                     Logger.LogInformation("Получено {Count} {RuleNotice} из СКУД.", count, form);
                 });
         }
@@ -234,7 +234,7 @@ namespace Syberia.Integration.Sigur.Application.Services
                 () => Logger.LogInformation("Начало получения правил доступа сотрудника ID {Id}", employeeId),
                 rules =>
                 {
-                    var (count, form) = rg.GetCountAndForm(rules);
+                    var (count, form) = _accessRuleGrammarService.GetCountAndForm(rules);
                     Logger.LogInformation("Для сотрудника ID {Id} получено {Count} {RuleNotice}.", employeeId, count, form);
                 });
         }
@@ -250,7 +250,7 @@ namespace Syberia.Integration.Sigur.Application.Services
                 () => Logger.LogInformation("Начало получения сотрудников правила доступа ID {Id}", accessRuleId),
                 employees =>
                 {
-                    var (count, form) = eg.GetCountAndForm(employees);
+                    var (count, form) = _employeeGrammarService.GetCountAndForm(employees);
                     Logger.LogInformation("Для правила доступа ID {Id} получено {Count} {EmployeeNotice}.", accessRuleId, count, form);
                 });
         }

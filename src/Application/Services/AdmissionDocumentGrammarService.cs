@@ -5,12 +5,12 @@ namespace Syberia.Integration.Sigur.Application.Services;
 
 public class AdmissionDocumentGrammarService(IPluralizationService pluralization) : IAdmissionDocumentGrammarService
 {
-    private readonly IPluralizationService rz = pluralization;
+    private readonly IPluralizationService _pluralization = pluralization;
 
     public (int count, string form) GetCountAndForm(IEnumerable<AdmissionDocument> documents)
     {
         var count = documents.Count();
-        var formOfWord = rz.Pluralize(count, "документ", "документа", "документов");
+        var formOfWord = _pluralization.Pluralize(count, "документ", "документа", "документов");
         return (count, formOfWord);
     }
 }

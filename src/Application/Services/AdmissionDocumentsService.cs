@@ -16,8 +16,8 @@ namespace Syberia.Integration.Sigur.Application.Services
     ) : SigurIntegrationServiceBase(api, mapper, logger),
         IAdmissionDocumentsService
     {
-        private readonly ISensitiveDataMasker sm = masker;
-        private readonly IAdmissionDocumentGrammarService gs = admissionDocumentGrammarService;
+        private readonly ISensitiveDataMasker _masker = masker;
+        private readonly IAdmissionDocumentGrammarService _admissionDocumentGrammarService = admissionDocumentGrammarService;
 
         /// <inheritdoc/>
         public Task<IReadOnlyCollection<AdmissionDocumentPattern>> GetAllAsyncPaging(int offset, int limit)
@@ -154,7 +154,7 @@ namespace Syberia.Integration.Sigur.Application.Services
                 $"получении документов транспортного средства (ID: {vehicle.SigurId})",
                 "Получено {Count} {DocNotice} транспортного средства.",
                 () => Logger.LogInformation("Получение документов транспортного средства '{LpNumber}'",
-                    sm.MaskLicensePlate(vehicle.lpNumber ?? "<без номера>")));
+                    _masker.MaskLicensePlate(vehicle.lpNumber ?? "<без номера>")));
         }
 
         /// <inheritdoc/>
@@ -168,7 +168,7 @@ namespace Syberia.Integration.Sigur.Application.Services
                 $"получении документов сотрудника (ID: {employee.SigurId})",
                 "Получено {Count} {DocNotice} сотрудника.",
                 () => Logger.LogInformation("Получение документов сотрудника '{EmpName}'",
-                    sm.MaskFullName(employee.Name ?? string.Empty)));
+                    _masker.MaskFullName(employee.Name ?? string.Empty)));
         }
 
         /// <inheritdoc/>
@@ -178,7 +178,7 @@ namespace Syberia.Integration.Sigur.Application.Services
             ArgumentNullException.ThrowIfNull(admissionDocuments);
             ValidateSigurId(vehicle.SigurId, nameof(vehicle.SigurId));
 
-            var plate = sm.MaskLicensePlate(vehicle.lpNumber ?? "<без номера>");
+            var plate = _masker.MaskLicensePlate(vehicle.lpNumber ?? "<без номера>");
             return ExecuteWithLoggingAndExceptionHandlingAsync(
                 () => Api.UpdateVehicleAdmissionDocument(
                     Mapper.Map<VehicleDTO>(vehicle),
@@ -196,7 +196,7 @@ namespace Syberia.Integration.Sigur.Application.Services
             ArgumentNullException.ThrowIfNull(admissionDocuments);
             ValidateSigurId(employee.SigurId, nameof(employee.SigurId));
 
-            var name = sm.MaskFullName(employee.Name ?? string.Empty);
+            var name = _masker.MaskFullName(employee.Name ?? string.Empty);
             return ExecuteWithLoggingAndExceptionHandlingAsync(
                 () => Api.UpdateEmployeeAdmissionDocument(
                     Mapper.Map<EmployeeDTO>(employee),
@@ -224,7 +224,7 @@ namespace Syberia.Integration.Sigur.Application.Services
 
         private void LogCount(string message, IEnumerable<AdmissionDocumentPattern> documents, params object?[] args)
         {
-            var (count, word) = gs.GetCountAndForm(
+            var (count, word) = _admissionDocumentGrammarService.GetCountAndForm(
                 documents.Select(d => new AdmissionDocument { PatternId = d.SigurId, Value = d.Value }));
             Logger.LogInformation(message, [count, word, .. args]);
         }

@@ -21,7 +21,7 @@ namespace Syberia.Integration.Sigur.Application.Services
     ) : SigurIntegrationServiceBase(api, mapper, logger),
         IDepartmentService
     {
-        private readonly ISensitiveDataMasker sm = masker;
+        private readonly ISensitiveDataMasker _masker = masker;
 
         /// <inheritdoc/>
         public async Task<IEnumerable<Department>> CreateDepartments(IEnumerable<DepartmentBase> departments)
@@ -165,7 +165,7 @@ namespace Syberia.Integration.Sigur.Application.Services
                 () => Logger.LogInformation("Запрос получения подразделения по идентификатору"),
                 dep => Logger.LogInformation(
                     "Получено подразделение {DepName} по идентификатору {DepId}",
-                    sm.MaskFullName(dep.Name),
+                    _masker.MaskFullName(dep.Name),
                     departmentId
                 )
             );

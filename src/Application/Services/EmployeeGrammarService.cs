@@ -7,11 +7,11 @@ namespace Syberia.Integration.Sigur.Application.Services
 {
     public class EmployeeGrammarService : IEmployeeGrammarService
     {
-        IPluralizationService st;
+        IPluralizationService _pluralization;
 
         public EmployeeGrammarService(IPluralizationService pluralization)
         {
-            st = pluralization;
+            _pluralization = pluralization;
         }
 
         /// <summary>
@@ -38,7 +38,7 @@ namespace Syberia.Integration.Sigur.Application.Services
 
         private (int count, string form) GetCountAndForm(int count)
         {
-            string form = st.Pluralize(count, "сотрудник", "сотрудника", "сотрудников");
+            string form = _pluralization.Pluralize(count, "сотрудник", "сотрудника", "сотрудников");
             return (count, form);
         }
     }

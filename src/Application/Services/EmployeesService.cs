@@ -16,8 +16,8 @@ namespace Syberia.Integration.Sigur.Application.Services
     ) : SigurIntegrationServiceBase(api, mapper, logger),
         IEmployeesService
     {
-        private readonly ISensitiveDataMasker sm = masker;
-        private readonly IEmployeeGrammarService gs = employeeGrammarService;
+        private readonly ISensitiveDataMasker _masker = masker;
+        private readonly IEmployeeGrammarService _employeeGrammarService = employeeGrammarService;
 
         /// <inheritdoc/>
         public Task<Employee> CreateEmployee(EmployeeBase employee, Department department, Position? position = null, IEnumerable<AdmissionDocument>? admissionDocuments = null)
@@ -75,7 +75,7 @@ namespace Syberia.Integration.Sigur.Application.Services
                 () => Logger.LogInformation("Начало операции получения списка сотрудников из СКУД."),
                 emps =>
                 {
-                    var (count, form) = gs.GetCountAndForm(emps);
+                    var (count, form) = _employeeGrammarService.GetCountAndForm(emps);
                     Logger.LogInformation("Получено {Count} {EmpNotice} из СКУД.", count, form);
                 }
             );
@@ -92,7 +92,7 @@ namespace Syberia.Integration.Sigur.Application.Services
                 () => Logger.LogInformation("Начало получения сотрудников из СКУД: offset={Offset}, limit={Limit}.", offset, limit),
                 emps =>
                 {
-                    var (count, form) = gs.GetCountAndForm(emps);
+                    var (count, form) = _employeeGrammarService.GetCountAndForm(emps);
                     Logger.LogInformation("Получено {Count} {EmpNotice} методом пагинации из СКУД.", count, form);
                 }
             );
@@ -113,7 +113,7 @@ namespace Syberia.Integration.Sigur.Application.Services
                 () => Logger.LogInformation("Начало поиска сотрудников по табельному номеру."),
                 emps =>
                 {
-                    var (count, form) = gs.GetCountAndForm(emps);
+                    var (count, form) = _employeeGrammarService.GetCountAndForm(emps);
                     Logger.LogInformation("По табельному номеру найдено {Count} {EmpNotice}.", count, form);
                 }
             );
@@ -141,7 +141,7 @@ namespace Syberia.Integration.Sigur.Application.Services
                 () => Logger.LogInformation("Начало операции поиска сотрудников по фильтру"),
                 emps =>
                 {
-                    var (count, form) = gs.GetCountAndForm(emps);
+                    var (count, form) = _employeeGrammarService.GetCountAndForm(emps);
                     Logger.LogInformation("Получено {Count} {EmpNotice} по фильтру.", count, form);
                 }
             );
@@ -248,7 +248,7 @@ namespace Syberia.Integration.Sigur.Application.Services
             ValidateSigurId(archiveDepartment.SigurId ?? 0, nameof(archiveDepartment.SigurId));
 
             var masked = Mask(employee);
-            var maskedInitiator = initiator is null ? "не указан" : sm.MaskFullName(initiator);
+            var maskedInitiator = initiator is null ? "не указан" : _masker.MaskFullName(initiator);
 
             await ExecuteWithLoggingAndExceptionHandlingAsync(
                 async () =>
@@ -283,7 +283,7 @@ namespace Syberia.Integration.Sigur.Application.Services
             }
 
             var initials = parts.Skip(1).Take(2).ToArray();
-            var masked = sm.MaskFullName(name!);
+            var masked = _masker.MaskFullName(name!);
 
             return await ExecuteWithLoggingAndExceptionHandlingAsync(
                 async () =>
@@ -303,7 +303,7 @@ namespace Syberia.Integration.Sigur.Application.Services
                 () => Logger.LogInformation("Начало поиска сотрудников по имени '{Name}'", masked),
                 emps =>
                 {
-                    var (count, form) = gs.GetCountAndForm(emps);
+                    var (count, form) = _employeeGrammarService.GetCountAndForm(emps);
                     Logger.LogInformation("По имени '{Name}' найдено {Count} {EmpNotice}.", masked, count, form);
                 }
             );
@@ -326,7 +326,7 @@ namespace Syberia.Integration.Sigur.Application.Services
         [Obsolete("Используйте метод GetEmployeeCards вместо TryGetEmployeeCards.")]
         public Task<IEnumerable<PassCard>> TryGetEmployeeCards(Employee employee) => GetEmployeeCards(employee);
 
-        private string Mask(EmployeeBase employee) => sm.MaskFullName(employee.Name ?? string.Empty);
+        private string Mask(EmployeeBase employee) => _masker.MaskFullName(employee.Name ?? string.Empty);
 
         private void ValidateEmployee(Employee employee)
         {

@@ -5,12 +5,12 @@ namespace Syberia.Integration.Sigur.Application.Services;
 
 public class PositionGrammarService(IPluralizationService pluralization) : IPositionGrammarService
 {
-    private readonly IPluralizationService rz = pluralization;
+    private readonly IPluralizationService _pluralization = pluralization;
 
     public (int count, string word) GetCountAndForm(IEnumerable<Position> positions)
     {
         var count = positions.Count();
-        var formOfWord = rz.Pluralize(count, "должность", "должности", "должностей");
+        var formOfWord = _pluralization.Pluralize(count, "должность", "должности", "должностей");
         return (count, formOfWord);
     }
 }

@@ -15,7 +15,7 @@ namespace Syberia.Integration.Sigur.Application.Services
     ) : SigurIntegrationServiceBase(api, mapper, logger),
         IPositionsService
     {
-        private readonly IPositionGrammarService gs = positionGrammarService;
+        private readonly IPositionGrammarService _positionGrammarService = positionGrammarService;
 
         /// <inheritdoc/>
         public async Task<IEnumerable<Position>> CreatePositions(IEnumerable<PositionBase> positionTitles)
@@ -195,7 +195,7 @@ namespace Syberia.Integration.Sigur.Application.Services
 
         private void LogCount(string message, IEnumerable<Position> positions)
         {
-            var (count, word) = gs.GetCountAndForm(positions);
+            var (count, word) = _positionGrammarService.GetCountAndForm(positions);
             Logger.LogInformation(message, count, word);
         }
     }

@@ -5,12 +5,12 @@ namespace Syberia.Integration.Sigur.Application.Services;
 
 public class VehicleGrammarService(IPluralizationService pluralization) : IVehicleGrammarService
 {
-    private readonly IPluralizationService rz = pluralization;
+    private readonly IPluralizationService _pluralization = pluralization;
 
     public (int count, string word) GetCountAndForm(IEnumerable<Vehicle> vehicles)
     {
         var count = vehicles.Count();
-        var formOfWord = rz.Pluralize(count, "транспортное средство",
+        var formOfWord = _pluralization.Pluralize(count, "транспортное средство",
             "транспортных средства", "транспортных средств");
         return (count, formOfWord);
     }

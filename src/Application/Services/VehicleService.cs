@@ -17,9 +17,9 @@ namespace Syberia.Integration.Sigur.Application.Services
     ) : SigurIntegrationServiceBase(api, mapper, logger),
         IVehicleService
     {
-        private readonly ISensitiveDataMasker sm = masker;
-        private readonly IVehicleGrammarService vg = vehicleGrammarService;
-        private readonly IAccessRuleGrammarService rg = accessRuleGrammarService;
+        private readonly ISensitiveDataMasker _masker = masker;
+        private readonly IVehicleGrammarService _vehicleGrammarService = vehicleGrammarService;
+        private readonly IAccessRuleGrammarService _accessRuleGrammarService = accessRuleGrammarService;
 
         /// <inheritdoc/>
         public async Task<IReadOnlyCollection<Vehicle>> GetVehiclesPaging(int offset, int limit)
@@ -42,7 +42,7 @@ namespace Syberia.Integration.Sigur.Application.Services
                 () => Logger.LogInformation("Начало операции получения списка транспортных средств методом пагинации из СКУД."),
                 vehicles =>
                 {
-                    var (count, form) = vg.GetCountAndForm(vehicles);
+                    var (count, form) = _vehicleGrammarService.GetCountAndForm(vehicles);
                     Logger.LogInformation("Получено {Count} {VehicleNotice} методом пагинации из СКУД.", count, form);
                 });
         }
@@ -59,7 +59,7 @@ namespace Syberia.Integration.Sigur.Application.Services
             }
 
             var masked = Mask(vehicle);
-            var maskedInitiator = initiator is null ? "не указан" : sm.MaskFullName(initiator);
+            var maskedInitiator = initiator is null ? "не указан" : _masker.MaskFullName(initiator);
             await ExecuteWithLoggingAndExceptionHandlingAsync(
                 async () =>
                 {
@@ -110,7 +110,7 @@ namespace Syberia.Integration.Sigur.Application.Services
                 () => Logger.LogInformation("Начало операции удаления списка транспортных средств ({Count})", validVehicles.Count),
                 deleted =>
                 {
-                    var (count, form) = vg.GetCountAndForm(deleted);
+                    var (count, form) = _vehicleGrammarService.GetCountAndForm(deleted);
                     Logger.LogInformation("Удалено {Count} {VehicleNotice}.", count, form);
                 });
         }
@@ -162,7 +162,7 @@ namespace Syberia.Integration.Sigur.Application.Services
                 () => Logger.LogInformation("Начало операции обновления транспортных средств"),
                 updated =>
                 {
-                    var (count, form) = vg.GetCountAndForm(updated);
+                    var (count, form) = _vehicleGrammarService.GetCountAndForm(updated);
                     Logger.LogDebug("Обновлено {Count} {VehicleNotice} из {RequestedCount}.", count, form, validVehicles.Count);
                 });
         }
@@ -230,7 +230,7 @@ namespace Syberia.Integration.Sigur.Application.Services
                     vehicles.Count()),
                 created =>
                 {
-                    var (count, form) = vg.GetCountAndForm(created);
+                    var (count, form) = _vehicleGrammarService.GetCountAndForm(created);
                     Logger.LogInformation("Успешно создано {Count} {VehicleNotice}.", count, form);
                 });
         }
@@ -254,7 +254,7 @@ namespace Syberia.Integration.Sigur.Application.Services
                 () => Logger.LogInformation("Начало операции получения списка транспортных средств из СКУД."),
                 vehicles =>
                 {
-                    var (count, form) = vg.GetCountAndForm(vehicles);
+                    var (count, form) = _vehicleGrammarService.GetCountAndForm(vehicles);
                     Logger.LogInformation("Получено {Count} {VehicleNotice} из СКУД.", count, form);
                 });
         }
@@ -321,7 +321,7 @@ namespace Syberia.Integration.Sigur.Application.Services
                 async () =>
                 {
                     var rules = Mapper.Map<IEnumerable<AccessRule>>(await Api.GetAccessRulesForVehicleId(vehicle.SigurId)) ?? [];
-                    var (count, form) = rg.GetCountAndForm(rules);
+                    var (count, form) = _accessRuleGrammarService.GetCountAndForm(rules);
                     Logger.LogInformation("Для транспортного средства ID {Id} получено {Count} {RuleNotice}.", vehicle.SigurId, count, form);
                     return count > 0;
                 },
@@ -353,8 +353,8 @@ namespace Syberia.Integration.Sigur.Application.Services
                         validVehicles.Select(v => v.SigurId).ToArray(),
                         rules.Select(r => r.SigurId).ToArray());
 
-                    var (ruleCount, ruleForm) = rg.GetCountAndForm(rules);
-                    var (vehicleCount, vehicleForm) = vg.GetCountAndForm(validVehicles);
+                    var (ruleCount, ruleForm) = _accessRuleGrammarService.GetCountAndForm(rules);
+                    var (vehicleCount, vehicleForm) = _vehicleGrammarService.GetCountAndForm(validVehicles);
                     Logger.LogInformation("Назначено {RuleCount} {RuleNotice}, обработано {VehicleCount} {VehicleNotice}.",
                         ruleCount, ruleForm, vehicleCount, vehicleForm);
                     return true;
@@ -391,7 +391,7 @@ namespace Syberia.Integration.Sigur.Application.Services
 
                     await Api.UnsignAccessRuleFromVehicles(validVehicles.Select(v => v.SigurId).ToArray(), ruleIds);
 
-                    var (count, form) = rg.GetCountAndForm(rules.DistinctBy(r => r.SigurId));
+                    var (count, form) = _accessRuleGrammarService.GetCountAndForm(rules.DistinctBy(r => r.SigurId));
                     Logger.LogInformation("Транспортные средства отписаны: снято {Count} {RuleNotice}.", count, form);
                     return true;
                 },
@@ -455,7 +455,7 @@ namespace Syberia.Integration.Sigur.Application.Services
                         await Api.CreateBindingsForVehicle(vehicle.SigurId, pointIds);
                     }
 
-                    var (count, form) = vg.GetCountAndForm(validVehicles);
+                    var (count, form) = _vehicleGrammarService.GetCountAndForm(validVehicles);
                     Logger.LogInformation("Точки доступа ({PointCount}) привязаны, обработано {Count} {VehicleNotice}.", pointIds.Length, count, form);
                     return true;
                 },
@@ -498,7 +498,7 @@ namespace Syberia.Integration.Sigur.Application.Services
 
         #endregion маршрутизация SIGUR
 
-        private string Mask(VehicleBase vehicle) => sm.MaskLicensePlate(vehicle.lpNumber ?? "<без номера>");
+        private string Mask(VehicleBase vehicle) => _masker.MaskLicensePlate(vehicle.lpNumber ?? "<без номера>");
 
         /// <summary>
         /// Транспортные средства с идентификатором СКУД, без повторов
