@@ -3,6 +3,7 @@ using Syberia.Integration.Sigur.API.Interfaces;
 using Syberia.Integration.Sigur.API.Models;
 using Syberia.Integration.Sigur.Domain.Models;
 using Syberia.Integration.Sigur.Domain.Models.Bases;
+using Syberia.Integration.Sigur.Application.Enums;
 using Syberia.Integration.Sigur.Application.Services.Helpers;
 using Syberia.Integration.Sigur.Application.Services.Interfaces;
 using AutoMapper;
@@ -92,9 +93,9 @@ namespace Syberia.Integration.Sigur.Application.Services
             return await ExecuteWithLoggingAndExceptionHandlingAsync(
                 async () =>
                 {
-                    var stopWath = Stopwatch.StartNew();
+                    var stopwatch = Stopwatch.StartNew();
                     IEnumerable<PassCardDTO> rawPasses = await Api.GetAllPassCardsPaging(offset, limit);
-                    stopWath.Stop();
+                    stopwatch.Stop();
 
                     if (!rawPasses.Any())
                     {
@@ -106,7 +107,7 @@ namespace Syberia.Integration.Sigur.Application.Services
 
                     var (count, form) = _accessCardGrammarService.GetCountAndForm(mapped);
 
-                    Logger.LogDebug("Получение списка карт доступа выполнено за {workTime} мсек. Получено {PassCount} {PassNotice}", stopWath.ElapsedMilliseconds, count, form);
+                    Logger.LogDebug("Получение списка карт доступа выполнено за {workTime} мсек. Получено {PassCount} {PassNotice}", stopwatch.ElapsedMilliseconds, count, form);
 
                     Logger.LogInformation("Операция завершилась успешно. Получено {Count} {PassNotice} методом пагинации из СКУД.", count, form);
 
@@ -132,7 +133,7 @@ namespace Syberia.Integration.Sigur.Application.Services
                     var created = await Api.CreatePassCard(rawPass);
                     var card = Mapper.Map<PassCard>(created);
                     Logger.LogInformation("Карта пропуска с кодом '{Code}' создана в СКУД с ID {Id}.", masked, card.SigurId);
-                    return card!;
+                    return card;
                 },
                 $"создании карты пропуска по коду '{masked}'",
                 () => Logger.LogInformation("Начало создания карты пропуска с кодом '{Code}'", masked));
@@ -225,7 +226,7 @@ namespace Syberia.Integration.Sigur.Application.Services
                     var mapped = Mapper.Map<IEnumerable<PassCard>>(rawPasses) ?? [];
                     var (count, form) = _accessCardGrammarService.GetCountAndForm(mapped);
                     Logger.LogInformation("Получено {Count} {CardNotice} для ТС ID {Id}.", count, form, vehicle.SigurId);
-                    return mapped ?? [];
+                    return mapped;
                 },
                 $"получении карт пропуска для ТС (ID: {vehicle.SigurId})");
         }
@@ -251,7 +252,7 @@ namespace Syberia.Integration.Sigur.Application.Services
 
         public Task<PassCard?> TryGetPassCardById(int id) => GetEntityByIdAsync<PassCardDTO, PassCard>(
                 id,
-                apiId => Api.GetPassCardById(id),
+                Api.GetPassCardById,
                 "Карта доступа не найдена в СКУД.",
                 () => Logger.LogInformation("Получение записи пропуска по идентификатору"),
                 result => Logger.LogInformation("Карта пропуска с ID {Id} получена из СКУД.", id));
@@ -268,7 +269,7 @@ namespace Syberia.Integration.Sigur.Application.Services
             await ExecuteWithLoggingAndExceptionHandlingAsync(
                     async () =>
                     {
-                        var holderType = passCard.CardHolder?.Vehicle is not null ? "AUTO_OFFICIAL" : "EMP";
+                        var holderType = passCard.CardHolder?.Vehicle is not null ? CardHolderTypes.AUTO_OFFICIAL : CardHolderTypes.EMP;
                         var dto = CreatePassCardDto(passCard);
                         dto.CardHolder = new CardHolderDTO { HolderId = passCard.CardHolder!.SigurId, Type = holderType };
 
@@ -295,7 +296,7 @@ namespace Syberia.Integration.Sigur.Application.Services
                     {
                         var dtos = valid.Select(p =>
                         {
-                            var holderType = p.CardHolder?.Vehicle is not null ? "AUTO_OFFICIAL" : "EMP";
+                            var holderType = p.CardHolder?.Vehicle is not null ? CardHolderTypes.AUTO_OFFICIAL : CardHolderTypes.EMP;
                             return new PassCardDTO
                             {
                                 Id = p.SigurId,
@@ -331,7 +332,7 @@ namespace Syberia.Integration.Sigur.Application.Services
 
                     var card = Mapper.Map<PassCard>(updated);
                     Logger.LogInformation("Карта пропуска ID '{Id}' успешно обновлена.", card.SigurId);
-                    return card!;
+                    return card;
                 },
                 $"обновлении карты пропуска (ID: {passCard.SigurId})");
         }
@@ -378,7 +379,7 @@ namespace Syberia.Integration.Sigur.Application.Services
                     var mapped = Mapper.Map<IEnumerable<PassCard>>(rawPasses) ?? [];
                     var (count, form) = _accessCardGrammarService.GetCountAndForm(mapped);
                     Logger.LogInformation("Найдено {Count} {PassNotice} с кодом '{Code}'.", count, form, masked);
-                    return mapped ?? [];
+                    return mapped;
                 },
                 $"поиске карт пропуска по коду '{masked}'");
         }
@@ -583,14 +584,14 @@ namespace Syberia.Integration.Sigur.Application.Services
         private CardHolderDTO CreateCardHolderDto(Employee employee) => new()
         {
             HolderId = employee.SigurId,
-            Type = "EMP",
+            Type = CardHolderTypes.EMP,
             Employee = Mapper.Map<EmployeeDTO>(employee)
         };
 
         private CardHolderDTO CreateCardHolderDto(Vehicle vehicle) => new()
         {
             HolderId = vehicle.SigurId,
-            Type = "AUTO_OFFICIAL",
+            Type = CardHolderTypes.AUTO_OFFICIAL,
             Vehicle = Mapper.Map<VehicleDTO>(vehicle)
         };
 
