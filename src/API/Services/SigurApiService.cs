@@ -48,29 +48,29 @@ internal sealed partial class SigurApiService : ISigurApiService
         }
 
 
-        string? content1 = null;
+        string? errorContent = null;
         if (response.Content != null && response.Content.Headers.ContentLength != 0)
         {
-            content1 = await response.Content.ReadAsStringAsync();
+            errorContent = await response.Content.ReadAsStringAsync();
         }
 
         _logger.LogError("Запрос завершился неудачно. URL: {Url}, Статус: {StatusCode}, Ошибка: {ErrorContent}",
             request.RequestUri,
             response.StatusCode,
-            content1 ?? "<no content>");
+            errorContent ?? "<no content>");
 
         if (throwOnError)
         {
             SigurErrorDto? errorResponse = null;
-            if (!string.IsNullOrEmpty(content1))
+            if (!string.IsNullOrEmpty(errorContent))
             {
                 try
                 {
-                    errorResponse = JsonSerializer.Deserialize<SigurErrorDto?>(content1, _jsonOptions);
+                    errorResponse = JsonSerializer.Deserialize<SigurErrorDto?>(errorContent, _jsonOptions);
                 }
                 catch (JsonException jsonEx)
                 {
-                    _logger.LogWarning(jsonEx, "Не удалось десериализовать тело ошибки как SigurErrorDto. Content: {Content}", content1);
+                    _logger.LogWarning(jsonEx, "Не удалось десериализовать тело ошибки как SigurErrorDto. Content: {Content}", errorContent);
                 }
             }
 

@@ -17,7 +17,7 @@ namespace Syberia.Integration.Sigur.Application.Services;
 internal sealed class AccessPointsService(
     ISigurApiService api,
     ILogger<AccessPointsService> logger,
-    AutoMapper.IMapper mapper)
+    IMapper mapper)
     : SigurIntegrationServiceBase(api, mapper, logger), IAccessPointsService
 {
     /// <inheritdoc/>
@@ -79,8 +79,7 @@ internal sealed class AccessPointsService(
 
                 if (result != null && result.Any())
                     return result;
-                var msg = $"Маппинг завершён, но результирующая коллекция точек доступа пуст" +
-                    $"а для транспортного средства с ID {vehicleId}.";
+                var msg = $"Маппинг завершён, но результирующая коллекция точек доступа пуста для транспортного средства с ID {vehicleId}.";
                 Logger.LogWarning(msg);
                 throw new SigurIntegrationException(msg);
             },
@@ -166,8 +165,7 @@ internal sealed class AccessPointsService(
 
                     if (result != null && result.Any())
                         return result;
-                    var msg = $"Маппинг завершён, но результирующая коллекция точек доступа пуст" +
-                        $"а для сотрудника с ID {employeeId}.";
+                    var msg = $"Маппинг завершён, но результирующая коллекция точек доступа пуста для сотрудника с ID {employeeId}.";
                     Logger.LogWarning(msg);
                     throw new SigurIntegrationException(msg);
                 },

@@ -74,8 +74,7 @@ namespace Syberia.Integration.Sigur.Application.Services
             return await ExecuteWithLoggingAndExceptionHandlingAsync(
                 async () =>
                 {
-                    var deleteDepResult = await Api.DeleteDepartamentById(department.SigurId.Value);
-                    return deleteDepResult;
+                    return await Api.DeleteDepartamentById(department.SigurId.Value);
                 },
                     "удалении подразделения",
                     () => Logger.LogInformation("Начало операции по удалению подразделения"),
@@ -158,7 +157,7 @@ namespace Syberia.Integration.Sigur.Application.Services
                 throw new SigurIntegrationException("Некорректный идентификатор подразделения", new ArgumentException(nameof(departmentId)));
             }
 
-            var depResult = GetEntityByIdAsync<DepartmentDTO, Department>(
+            return GetEntityByIdAsync<DepartmentDTO, Department>(
                 departmentId,
                 Api.GetDepartmentById,
                 "Подразделение не найдено в СКУД",
@@ -169,13 +168,12 @@ namespace Syberia.Integration.Sigur.Application.Services
                     departmentId
                 )
             );
-            return depResult;
         }
 
         /// <inheritdoc/>
         public async Task<IEnumerable<Department>> GetAllDepartments()
         {
-            var result = await ExecuteWithLoggingAndExceptionHandlingAsync(
+            return await ExecuteWithLoggingAndExceptionHandlingAsync(
                 async () =>
                 {
                     Stopwatch stopWatch = Stopwatch.StartNew();
@@ -202,7 +200,6 @@ namespace Syberia.Integration.Sigur.Application.Services
                     deps.Count()
                 )
             );
-            return result;
         }
 
         /// <inheritdoc/>
@@ -213,7 +210,7 @@ namespace Syberia.Integration.Sigur.Application.Services
             // Проверка наличия ID
             ValidateId(department.SigurId ?? 0, nameof(department.SigurId));
 
-            var result = await ExecuteWithLoggingAndExceptionHandlingAsync(
+            return await ExecuteWithLoggingAndExceptionHandlingAsync(
                 async () =>
                 {
                     var updateDto = Mapper.Map<DepartmentDTO>(department);
@@ -229,7 +226,6 @@ namespace Syberia.Integration.Sigur.Application.Services
                     updatedDep.Name, updatedDep.SigurId
                 )
             );
-            return result;
         }
 
         /// <inheritdoc/>
@@ -313,8 +309,7 @@ namespace Syberia.Integration.Sigur.Application.Services
             return ExecuteWithLoggingAndExceptionHandlingAsync(
                     async () =>
                     {
-                        var countResult = await Api.GetDepartmentsCount();
-                        return countResult;
+                        return await Api.GetDepartmentsCount();
                     },
                     "получении количества подразделений",
                     () => Logger.LogInformation("Начало операции получения значения количества подразделений"),
@@ -335,7 +330,7 @@ namespace Syberia.Integration.Sigur.Application.Services
                 throw new SigurIntegrationException("Некорректный стартовый индекс подразделения", new ArgumentOutOfRangeException(nameof(offset)));
             }
 
-            var resultList = await ExecuteWithLoggingAndExceptionHandlingAsync(
+            return await ExecuteWithLoggingAndExceptionHandlingAsync(
                 async () =>
                 {
                     var depResult = (await Api.GetAllDepartmentsPaging(offset, limit)).ToList();
@@ -356,7 +351,6 @@ namespace Syberia.Integration.Sigur.Application.Services
                     deps.Count()
                 )
             );
-            return resultList;
         }
 
         /// <inheritdoc/>
@@ -367,7 +361,7 @@ namespace Syberia.Integration.Sigur.Application.Services
                 var newDep = Mapper.Map<DepartmentDTOBase>(department)
                              ?? throw new InvalidOperationException("Не удалось преобразовать DepartmentBase в DepartmentDTOBase.");
 
-                var creationResult = ExecuteCreateEntityAsync<DepartmentDTO, Department>(
+                return ExecuteCreateEntityAsync<DepartmentDTO, Department>(
                     () => Api.AddDepartment(newDep),
                     "Подразделение",
                     null,
@@ -378,7 +372,6 @@ namespace Syberia.Integration.Sigur.Application.Services
                         createdDepartment.SigurId
                     )
                 );
-                return creationResult;
             }
             Logger.LogError("Имя подразделения не задано. Создание отменено.");
             throw new SigurIntegrationException("Невалидное наименование подразделения", new ArgumentNullException("Name"));
@@ -387,12 +380,10 @@ namespace Syberia.Integration.Sigur.Application.Services
         /// <inheritdoc/>
         public async Task<int> GetFilteredDepartmentsCount(DepartmentsCountFilter filter)
         {
-            var result = await ExecuteWithLoggingAndExceptionHandlingAsync(
+            return await ExecuteWithLoggingAndExceptionHandlingAsync(
                 async () =>
                 {
-                    var countResult = await Api.GetDepartmentCountByFilters(filter);
-                    return countResult;
-
+                    return await Api.GetDepartmentCountByFilters(filter);
                 },
                 "получении количества подразделений по фильтру",
                 () => Logger.LogInformation("Начало операции получения количества департаментов по поисковому фильтру"),
@@ -400,13 +391,12 @@ namespace Syberia.Integration.Sigur.Application.Services
                     "Получено количество '{DepCount}' департаментов по поисковому фильтру",depCount
                 )
             );
-            return result;
         }
 
         /// <inheritdoc/>
         public async Task<IEnumerable<Department>> GetFilteredDepartments(DepartmentsFilter filter)
         {
-            var result = await ExecuteWithLoggingAndExceptionHandlingAsync(
+            return await ExecuteWithLoggingAndExceptionHandlingAsync(
                 async () =>
                 {
                     var depResult = await Api.GetFilteredDepartmentsByFilters(filter);
@@ -427,7 +417,6 @@ namespace Syberia.Integration.Sigur.Application.Services
                     filterDeps.Count()
                 )
             );
-            return result;
         }
 
         /// <summary>
