@@ -24,7 +24,7 @@ public class SigurHttpClient : ISigurHttpClient
         _jsonOptions = new JsonSerializerOptions(JsonSerializerDefaults.Web);
     }
 
-    private string BaseUrl => _configuration["SigurCreditial:BaseUrl"]?.TrimEnd('/') ??
+    private string BaseUrl => _configuration[$"{SigurOptions.SectionName}:BaseUrl"]?.TrimEnd('/') ??
                               throw new InvalidOperationException("_baseUrl is not configured");
 
     private async Task<HttpRequestMessage> CreateRequestAsync(HttpMethod method, string endpoint, object? content = null)
