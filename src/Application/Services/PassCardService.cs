@@ -492,19 +492,19 @@ namespace Syberia.Integration.Sigur.Application.Services
 
                 await Api.AssociationCardsByEmployee([createdRawPassDto]);
 
-                var freshDossier = await Api.GetPassCardById(createdRawPassDto.Id);
-                freshDossier.StartDate = guestPassCard.StartDate;
-                freshDossier.EndDate = guestPassCard.ExpirationDate;
+                var freshPassDto = await Api.GetPassCardById(createdRawPassDto.Id);
+                freshPassDto.StartDate = guestPassCard.StartDate;
+                freshPassDto.EndDate = guestPassCard.ExpirationDate;
 
-                await Api.UpdateTime([freshDossier]);
+                await Api.UpdateTime([freshPassDto]);
 
                 empById.DepartmentId = guestDepartment.SigurId;
                 empById.DepartmentName = guestDepartment.Name;
 
                 await Api.UpdateEmployee(empById);
 
-                var updatedPassDossier = await Api.GetPassCardById(createdRawPassDto.Id);
-                return Mapper.Map<PassCard>(updatedPassDossier);
+                var updatedPassDto = await Api.GetPassCardById(createdRawPassDto.Id);
+                return Mapper.Map<PassCard>(updatedPassDto);
             }
             catch (Exception ex)
             {
@@ -529,19 +529,19 @@ namespace Syberia.Integration.Sigur.Application.Services
 
                 await Api.AssociationCardsByVehicles([createdRawPassDto]);
 
-                var freshDossier = await Api.GetPassCardById(createdRawPassDto.Id);
-                freshDossier.StartDate = guestPassCard.StartDate;
-                freshDossier.EndDate = guestPassCard.ExpirationDate;
+                var freshPassDto = await Api.GetPassCardById(createdRawPassDto.Id);
+                freshPassDto.StartDate = guestPassCard.StartDate;
+                freshPassDto.EndDate = guestPassCard.ExpirationDate;
 
-                await Api.UpdateTime([freshDossier]);
+                await Api.UpdateTime([freshPassDto]);
 
                 vehicleById.DepartamentId = guestDepartment.SigurId;
                 vehicleById.DepartmentName = guestDepartment.Name;
 
                 await Api.UpdateVehicle(vehicleById);
 
-                var updatedPassDossier = await Api.GetPassCardById(createdRawPassDto.Id);
-                return Mapper.Map<PassCard>(updatedPassDossier);
+                var updatedPassDto = await Api.GetPassCardById(createdRawPassDto.Id);
+                return Mapper.Map<PassCard>(updatedPassDto);
             }
             catch (Exception ex)
             {
