@@ -10,7 +10,7 @@ public interface IAccessPointsService
     /// Получение точек доступа
     /// </summary>
     /// <returns>Коллекция точек доступа</returns>
-    System.Threading.Tasks.Task<IEnumerable<AccessPoint>> GetAccessPoints();
+    Task<IEnumerable<AccessPoint>> GetAccessPoints();
 
     /// <summary>
     /// Получение точки доступа по Id
@@ -22,7 +22,7 @@ public interface IAccessPointsService
     /// Получение списка папок точек доступа
     /// </summary>
     /// <returns>Коллекция папок</returns>
-    System.Threading.Tasks.Task<IEnumerable<AccessPoint>> GetHierarchyFolders();
+    Task<IEnumerable<AccessPoint>> GetHierarchyFolders();
 
     /// <summary>
     /// Удаление точки доступа из объекта доступа

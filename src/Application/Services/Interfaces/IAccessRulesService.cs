@@ -12,17 +12,17 @@ public interface IAccessRulesService
 
     Task<IEnumerable<Vehicle>> GetVehiclesByAccessRuleId(int accessRuleId);
 
-    System.Threading.Tasks.Task RemoveVehicleFromAccessRuleByIds(int vehicleId, int[] ruleIds);
+    Task RemoveVehicleFromAccessRuleByIds(int vehicleId, int[] ruleIds);
 
-    System.Threading.Tasks.Task AddVehicleToAccessRuleByIds(int vehicleId, int[] accessRuleIds);
+    Task AddVehicleToAccessRuleByIds(int vehicleId, int[] accessRuleIds);
 
-    System.Threading.Tasks.Task AddVehiclesToAccessRules(int[] accessRuleIds, int[] vehicleIds);
+    Task AddVehiclesToAccessRules(int[] accessRuleIds, int[] vehicleIds);
 
     /// <summary>
     ///     Получение всех объектов доступа.
     /// </summary>
     /// <returns>Коллекция объектов доступа</returns>
-    System.Threading.Tasks.Task<IEnumerable<AccessRule>> TryGetAllAccessRules();
+    Task<IEnumerable<AccessRule>> TryGetAllAccessRules();
 
     /// <summary>
     /// Получение объекта доступа
