@@ -121,18 +121,23 @@ namespace Syberia.Integration.Sigur.Application.Services
             ValidateVehicle(vehicle);
 
             return await ExecuteWithLoggingAndExceptionHandlingAsync(
-                async () =>
-                {
-                    var updated = await Api.UpdateVehicle(Mapper.Map<VehicleDTO>(vehicle))
-                                  ?? throw new SigurIntegrationException(
-                                      $"СКУД не вернул обновлённое транспортное средство (ID: {vehicle.SigurId}).");
-                    return Mapper.Map<Vehicle>(updated);
-                },
+                () => UpdateInSigur(vehicle),
                 $"обновлении транспортного средства (ID: {vehicle.SigurId})",
                 () => Logger.LogInformation("Обновление транспортного средства ID {Id}.", vehicle.SigurId),
                 updated => Logger.LogDebug(
                     "Транспортное средство '{LpNumber}' (ID: {Id}) успешно обновлено.",
                     Mask(updated), updated.SigurId));
+        }
+
+        /// <summary>
+        /// Обновляет транспортное средство в СКУД; пустой ответ СКУД — ошибка
+        /// </summary>
+        private async Task<Vehicle> UpdateInSigur(Vehicle vehicle)
+        {
+            var updated = await Api.UpdateVehicle(Mapper.Map<VehicleDTO>(vehicle))
+                          ?? throw new SigurIntegrationException(
+                              $"СКУД не вернул обновлённое транспортное средство (ID: {vehicle.SigurId}).");
+            return Mapper.Map<Vehicle>(updated);
         }
 
         /// <inheritdoc/>
@@ -152,9 +157,7 @@ namespace Syberia.Integration.Sigur.Application.Services
                     var updated = new List<Vehicle>();
                     foreach (var vehicle in validVehicles)
                     {
-                        updated.Add(Mapper.Map<Vehicle>(await Api.UpdateVehicle(Mapper.Map<VehicleDTO>(vehicle))
-                                    ?? throw new SigurIntegrationException(
-                                        $"СКУД не вернул обновлённое транспортное средство (ID: {vehicle.SigurId}).")));
+                        updated.Add(await UpdateInSigur(vehicle));
                     }
                     return updated;
                 },
